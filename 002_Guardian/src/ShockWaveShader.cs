@@ -1,0 +1,145 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+
+namespace Guardian
+{
+    public class ShockwaveShader : DrawableGameComponent
+    {
+        Effect shockwaveEffect;
+
+        SpriteBatch Sprites;
+
+        Vector2 center;
+
+        float alphaFrame;
+
+        public ShockwaveShader(Game game)
+            : base(game)
+        {
+            alphaFrame = -1f;
+        }
+
+        public ShockwaveSaveData GetSaveData()
+        {
+            ShockwaveSaveData data = new ShockwaveSaveData();
+            data.Center = Vector2SaveData.FromVector2(center);
+            data.AlphaFrame = alphaFrame;
+            return data;
+        }
+
+        public void SetSaveData(ShockwaveSaveData saveData)
+        {
+            center = saveData.Center.AsVector2();
+            alphaFrame = saveData.AlphaFrame;
+        }
+
+        public void Start(Vector2 center)
+        {
+            if (alphaFrame < 0f)
+            {
+                this.center = center / Constants.ScreenSize;
+                alphaFrame = 0f;
+            }
+        }
+
+        public override void Initialize()
+        {
+            base.Initialize();
+        }
+
+        public void LoadContent()
+        {
+            base.LoadContent();
+            Sprites = new SpriteBatch(this.GraphicsDevice);
+           
+            shockwaveEffect = Game.Content.Load<Effect>(@"effects\shockwave");
+            
+        }
+
+        protected override void UnloadContent()
+        {
+
+        }
+
+        
+        public void Reset()
+        {
+            alphaFrame = -1f;
+        }
+        
+        private void ApplyEffect(Texture2D Texture, RenderTarget2D Target, Effect PostProcessEffect)
+        {
+            this.GraphicsDevice.SetRenderTarget(0, Target);
+            this.ApplyEffect(Texture, Target.Width, Target.Height, PostProcessEffect);
+            this.GraphicsDevice.SetRenderTarget(0, null);
+        }
+
+        private void ApplyEffect(Texture2D Texture, int Width, int Height, Effect PostProcessEffect)
+        {
+            this.Sprites.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+
+            if (PostProcessEffect != null)
+            {
+                PostProcessEffect.Begin();
+                PostProcessEffect.CurrentTechnique.Passes[0].Begin();
+            }
+
+            this.Sprites.Draw(Texture, new Rectangle(0, 0, Width, Height), Color.White);
+
+            if (PostProcessEffect != null)
+            {
+                PostProcessEffect.CurrentTechnique.Passes[0].End();
+                PostProcessEffect.End();
+            }
+
+            this.Sprites.End();
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            base.Update(gameTime);
+            
+
+            if (alphaFrame >= 0f)
+            {
+                alphaFrame += 1f * Globals.ElapsedTime;
+                if (alphaFrame > 1f)
+                {
+                    alphaFrame = -1f;
+                }
+            }
+        }
+
+        public void DrawWithNoEffects()
+        {
+            int width = Globals.MainRenderTexture.Width;
+            int height = Globals.MainRenderTexture.Height;
+            ApplyEffect(Globals.MainRenderTexture, width, height, null);
+        }
+
+        public void DrawEffects()
+        {
+            int width = Globals.MainRenderTexture.Width;
+            int height = Globals.MainRenderTexture.Height;
+
+            if (alphaFrame >= 0f)
+            {
+                GraphicsDevice.SamplerStates[0].AddressU = TextureAddressMode.Clamp;
+                GraphicsDevice.SamplerStates[0].AddressV = TextureAddressMode.Clamp;
+                GraphicsDevice.SamplerStates[0].MagFilter = TextureFilter.Linear;
+                GraphicsDevice.SamplerStates[0].MinFilter = TextureFilter.Linear;
+
+                shockwaveEffect.Parameters["center"].SetValue(center);
+                shockwaveEffect.Parameters["width"].SetValue(alphaFrame * 0.75f);
+                shockwaveEffect.Parameters["mag"].SetValue((1f - alphaFrame) * 0.75f);
+                ApplyEffect(Globals.MainRenderTexture, width, height, shockwaveEffect);
+            }
+            else
+            {
+                ApplyEffect(Globals.MainRenderTexture, width, height, null);
+            }
+        }
+
+    }
+}

@@ -1,0 +1,90 @@
+using System.Xml.Serialization;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using AlvaVio.Sprites;
+
+namespace Guardian
+{
+    public class TargetSprite : Sprite
+    {
+        public TargetSprite()
+            : base()
+        {
+
+        }
+
+        public override void Initialize()
+        {
+            base.Initialize();
+            
+            FreeWhenOffScreen = false;
+
+            Reset();
+        }
+
+        public void Reset()
+        {
+            Position = Constants.ScreenCenter;
+            Velocity = Vector2.Zero;
+            Acceleration = Vector2.Zero;
+        }
+
+        public void Stop()
+        {
+            Velocity = Vector2.Zero;
+            Acceleration = Vector2.Zero;
+        }
+
+        public void Up()
+        {
+            Acceleration.Y = -5500.0f;
+        }
+
+        public void Down()
+        {
+            Acceleration.Y = 5500.0f;
+        }
+
+        public void Left()
+        {
+            Acceleration.X = -5500.0f;
+        }
+
+        public void Right()
+        {
+            Acceleration.X = 5500.0f;
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            Velocity += (Acceleration * Globals.ElapsedTime);
+            Vector2 slip = (Velocity * 12.0f) * Globals.ElapsedTime;
+            if (Velocity.LengthSquared() > slip.LengthSquared())
+            {
+                Velocity -= slip;
+            }
+            else
+            {
+                Velocity = Vector2.Zero;
+            }
+
+            if (Velocity.Length() > 4500.0f)
+            {
+                Velocity.Normalize();
+                Velocity *= 4500.0f;
+            }
+
+            Position += Velocity * Globals.ElapsedTime;
+
+            int playAreaOffCenter = 16;
+
+            Position.X = MathHelper.Clamp(Position.X, Globals.ActionSafeArea.Left + playAreaOffCenter, Globals.ActionSafeArea.Right - playAreaOffCenter);
+            Position.Y = MathHelper.Clamp(Position.Y, Globals.ActionSafeArea.Top + playAreaOffCenter, Globals.ActionSafeArea.Bottom - playAreaOffCenter);
+        }
+
+        public override void Draw(SpriteBatch spriteBatch, SpriteDefinition texture)
+        {
+            base.Draw(spriteBatch, texture);
+        }
+    }
+}

@@ -1,0 +1,5 @@
+namespace PlanetLibrary
+{
+    // highest level fractal to use
+    public enum FractalMethod { Turbulence3, HybridMultifractal3, RidgedMultifractal3, HeteroTerrain3, FractalBrownianMotion3 };
+}
