@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using AlvaVio;
-using AlvaVio.Effects.Particles;
 using AlvaVio.Sprites;
 namespace Guardian
 {

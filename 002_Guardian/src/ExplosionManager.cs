@@ -79,7 +79,7 @@ namespace Guardian
 
         public void Reset()
         {
-            foreach (Sprite sprite in explosions)
+            foreach (ExplosionSprite sprite in explosions)
             {
                 sprite.Free = true;
             }

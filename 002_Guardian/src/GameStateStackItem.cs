@@ -4,7 +4,6 @@
  */
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Planet;
 
 namespace Guardian
 {

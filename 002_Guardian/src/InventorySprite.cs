@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using AlvaVio.Sprites;
-using AlvaVio.Drawing;
 
 namespace Guardian
 {
@@ -65,7 +64,7 @@ namespace Guardian
 		{
 			base.Initialize();
 			
-			if (this.PowerupType == PowerupType.CrazyBomb)
+			if (this.PowerupType == PowerupType.LaserCanon)
 			{
 				Quantity = 1;
 			}
@@ -138,7 +137,7 @@ namespace Guardian
 				spriteBatch.Draw(Globals.WhiteDotTexture, textRectangle, null, color, this.Rotation, center, SpriteEffects.None, 0.0f);
 			}
 			
-			if (this.PowerupType == PowerupType.CrazyBomb)
+			if (this.PowerupType == PowerupType.LaserCanon)
 			{
 				Vector2 stringSize = Globals.Arial14.MeasureString("8");
 				

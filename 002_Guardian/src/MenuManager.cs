@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Media;
 namespace Guardian
 {
@@ -71,7 +70,7 @@ namespace Guardian
         
         public void ActivatePreviousMenu()
         {
-            if (activeMenu != null && activeMenu.PreviousState != GameState.NoState)
+            if (activeMenu != null && activeMenu.PreviousState != GameState.None)
             {
                 Globals.Game.SetGameState(activeMenu.PreviousState);
             }

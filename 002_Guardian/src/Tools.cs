@@ -705,22 +705,22 @@ namespace Guardian
             switch (difficulty)
             {
                 case GameDifficulty.Easy:
-                    if (gameMode == GameMode.Survival)
+                    if (gameMode == GameMode.SinglePlayer)
                         return Globals.HighScoresEasy;
                     else
                         return Globals.HighScoresCooperativeEasy;
                 case GameDifficulty.Normal:
-                    if (gameMode == GameMode.Survival)
+                    if (gameMode == GameMode.SinglePlayer)
                         return Globals.HighScoresNormal;
                     else
                         return Globals.HighScoresCooperativeNormal;
                 case GameDifficulty.Hard:
-                    if (gameMode == GameMode.Survival)
+                    if (gameMode == GameMode.SinglePlayer)
                         return Globals.HighScoresHard;
                     else
                         return Globals.HighScoresCooperativeHard;
                 case GameDifficulty.Legendary:
-                    if (gameMode == GameMode.Survival)
+                    if (gameMode == GameMode.SinglePlayer)
                         return Globals.HighScoresLegendary;
                     else
                         return Globals.HighScoresCooperativeLegendary;

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.GamerServices;
 using System.Xml.Serialization;
-using AlvaVio.Collections;
 using AlvaVio.Sprites;
 
 namespace Guardian

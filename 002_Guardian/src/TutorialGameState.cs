@@ -1,6 +1,5 @@
 namespace Guardian
 {
-    using PlanetLibrary.Components;
 
     /// <summary>
     /// The current tutorial state.

@@ -1,6 +1,7 @@
 /*
  * Contract for input queries: several key state checks by Keys value, a two-key combination check,
- * and mouse movement and scroll wheel change given as float deltas.
+ * mouse movement and scroll wheel change given as float deltas, and gamepad buttons and thumbsticks
+ * by player.
  */
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -22,5 +23,12 @@ namespace PlanetLibrary
         float MouseDeltaX { get; }
         float MouseDeltaY { get; }
         float MouseDeltaScrollWheel { get; }
+
+        // Gamepad checks for one player's controller
+        bool KeyDown(PlayerIndex index, Buttons button);
+        bool KeyPressed(PlayerIndex index, Buttons button);
+        bool IsDisconnected(PlayerIndex index);
+        Vector2 LeftThumbStickPosition(PlayerIndex index);
+        Vector2 RightThumbStickPosition(PlayerIndex index);
     }
 }
