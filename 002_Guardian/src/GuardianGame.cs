@@ -1233,7 +1233,7 @@ namespace Guardian
             Globals.State.AsteroidSpeed *= Constants.AsteroidSpeedMultiplier;
             Globals.State.AsteroidSpeed = Math.Min(Globals.State.AsteroidSpeed, Constants.MaxAsteroidSpeed);
             Globals.State.ShipFireInterval *= Constants.ShipFireIntervalMultiplier;
-            Globals.State.ShipFireInterval = Math.Min(Globals.State.ShipFireInterval, 5f);
+            Globals.State.ShipFireInterval = Math.Max(Globals.State.ShipFireInterval, Constants.ShipMinFireInterval);
             Globals.State.ShipMoveSpeed *= 1.05f;
             Globals.State.ShipMoveSpeed = Math.Min(Globals.State.ShipMoveSpeed, 30f);
             Globals.State.AsteroidSpawnTime = 0f;
@@ -1386,7 +1386,7 @@ namespace Guardian
         {
             if (!Globals.Ship.Free)
             {
-                if (Globals.Ship.TargetID == targetID)
+                if (Globals.Ship.ID == targetID)
                 {
                     return Globals.Ship;
                 }
@@ -2417,7 +2417,7 @@ namespace Guardian
                         }
                         else
                         {
-                            if (Globals.PlayerManager.Players.Count > 0)
+                            if (Globals.PlayerManager.Players.Count > 1)
                             {
                                 player.ReadyForGame = true;
                             }

@@ -326,7 +326,7 @@ namespace Guardian
         }
         private void ToggleVibration()
         {
-            Globals.GameOwner.Preferences.VibrateEnabled = !Globals.GameOwner.Preferences.VibrateEnabled;
+            Globals.ControllingPlayer.Preferences.VibrateEnabled = !Globals.ControllingPlayer.Preferences.VibrateEnabled;
             BuildOptionsMenu();
             BuildPauseOptionsMenu();
         }

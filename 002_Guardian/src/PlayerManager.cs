@@ -139,6 +139,7 @@ namespace Guardian
 
         public void ResetPlayers()
         {
+            nextPowerupRecipientIndex = 0;
             foreach (Player player in players)
             {
                 player.Reset();

@@ -29,6 +29,7 @@ namespace Guardian
             SetSaveData(saveData.SpriteData);
 
             // Convert waypoints
+            waypoints.Clear();
             foreach (Vector2SaveData v in saveData.Waypoints)
             {
                 waypoints.Add(v.AsVector2());

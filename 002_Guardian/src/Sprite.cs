@@ -188,6 +188,7 @@ namespace Guardian
             DelayTime = saveData.DelayTime;
             Gravity = saveData.Gravity;
             Targeted = saveData.Targeted;
+            PassedShield = saveData.PassedShield;
             Offscreen = saveData.Offscreen;
             Visible = saveData.Visible;
             FreeWhenOffScreen = saveData.FreeWhenOffScreen;

@@ -212,14 +212,14 @@ namespace Guardian
                 case ScreenSide.Top:
                     // Choose a random spot on the top edge of the screen.
                     position = new Vector2(
-                        (float)Globals.RandomNumber.Next(margin, (int)Constants.ScreenSize.X - margin * 2),
+                        (float)Globals.RandomNumber.Next(margin, (int)Constants.ScreenSize.X - margin),
                         0);
                     break;
 
                 case ScreenSide.Bottom:
                     // Choose a random spot on the bottom edge of the screen.
                     position = new Vector2(
-                        (float)Globals.RandomNumber.Next(margin, (int)Constants.ScreenSize.X - margin * 2),
+                        (float)Globals.RandomNumber.Next(margin, (int)Constants.ScreenSize.X - margin),
                         Constants.ScreenSize.Y - 1);
                     break;
 
@@ -227,21 +227,21 @@ namespace Guardian
                     // Choose a random spot on the left edge of the screen.
                     position = new Vector2(
                         0,
-                        (float)Globals.RandomNumber.Next(margin, (int)Constants.ScreenSize.Y - margin * 2));
+                        (float)Globals.RandomNumber.Next(margin, (int)Constants.ScreenSize.Y - margin));
                     break;
 
                 case ScreenSide.Right:
                     // Choose a random spot on the right edge of the screen.
                     position = new Vector2(
                         Constants.ScreenSize.X - 1,
-                        (float)Globals.RandomNumber.Next(margin, (int)Constants.ScreenSize.Y - margin * 2));
+                        (float)Globals.RandomNumber.Next(margin, (int)Constants.ScreenSize.Y - margin));
                     break;
 
                 default:
                     // Fall back to a random spot on the left edge of the screen.
                     position = new Vector2(
                         0,
-                        (float)Globals.RandomNumber.Next(margin, (int)Constants.ScreenSize.Y - margin * 2));
+                        (float)Globals.RandomNumber.Next(margin, (int)Constants.ScreenSize.Y - margin));
                     break;
             }
 

@@ -34,6 +34,7 @@ namespace Guardian
 			Globals.TutorialState.AllowTractorBeam = false;
 			Globals.TutorialState.AllowInventory = false;
 			Globals.TutorialState.AllowPrimarySelect = false;
+			Globals.TutorialState.AllowSecondarySelect = false;
 		}
 		#endregion
 
