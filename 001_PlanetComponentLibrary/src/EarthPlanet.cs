@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using PlanetLibrary;
 
@@ -6,6 +7,13 @@ namespace PlanetComponentLibrary
 {
    public partial class EarthPlanet : Microsoft.Xna.Framework.DrawableGameComponent 
    {
+      ContentManager content;
+      Effect groundFromSpaceEffect, skyFromSpaceEffect, waterFromSpaceEffect;
+      Texture2D grassTexture, rockTexture, sandTexture, snowTexture, slopeTexture, waterBumpTexture;
+      Planet planet;
+
+      public float Alpha { get; set; }
+
       public EarthPlanet(Game game) : base(game)
       {
          content = game.Content;

@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using AlvaVio.Sprites;
+using PlanetLibrary;
 
 namespace Guardian
 {

@@ -12,8 +12,10 @@ namespace PlanetLibrary
 		// The random offsets for the noise for this planet
 		private Vector3 offset;
 
-		// Sphere to draw
+		// Spheres to draw
 		private Sphere planetSphere;
+		private Sphere waterSphere;
+		private Sphere skySphere;
 
 		// Textures
 		private Texture2D grassTexture;
@@ -47,9 +49,24 @@ namespace PlanetLibrary
 			planetSphere.SetShaderParameters = PlanetSetShaderParameters;
 			planetSphere.CreatePosition = PlanetCreatePosition;
 
+			// Create the water sphere on the level the ground is raised to at least
+			waterSphere = new Sphere(device, radius * 1.006f, waterFromSpaceShader);
+			waterSphere.SetDeviceParameters = WaterSetDeviceParameters;
+			waterSphere.SetShaderParameters = WaterSetShaderParameters;
+			waterSphere.Initialize();
+
 			// Create the atmosphere
 			atmosphereParameters = new AtmosphereShaderParameters(radius);
 			atmosphereParameters.Initialize();
+
+			// Create the sky sphere at the outer edge of the atmosphere, if there is a sky shader
+			if (skyFromSpaceShader != null)
+			{
+				skySphere = new Sphere(device, atmosphereParameters.OuterRadius, skyFromSpaceShader);
+				skySphere.SetDeviceParameters = SkySetDeviceParameters;
+				skySphere.SetShaderParameters = SkySetShaderParameters;
+				skySphere.Initialize();
+			}
 		}
 
 		/// <summary>
@@ -276,6 +293,26 @@ namespace PlanetLibrary
 		{
 			planetSphere.Alpha = alpha;
 			planetSphere.Draw();
+			DrawWithPlanetValues(waterSphere, alpha);
+			if (skySphere != null)
+				DrawWithPlanetValues(skySphere, alpha);
+		}
+
+		/// <summary>
+		/// Draw a water or sky sphere with the camera and light values of the ground sphere
+		/// </summary>
+		/// <param name="sphere">Sphere to draw</param>
+		/// <param name="alpha">Alpha value</param>
+		private void DrawWithPlanetValues(Sphere sphere, float alpha)
+		{
+			sphere.CameraPosition = planetSphere.CameraPosition;
+			sphere.WorldViewProjectionMatrix = planetSphere.WorldViewProjectionMatrix;
+			sphere.WorldMatrix = planetSphere.WorldMatrix;
+			sphere.ViewMatrix = planetSphere.ViewMatrix;
+			sphere.ProjectionMatrix = planetSphere.ProjectionMatrix;
+			sphere.LightPosition = planetSphere.LightPosition;
+			sphere.Alpha = alpha;
+			sphere.Draw();
 		}
 	}
 }

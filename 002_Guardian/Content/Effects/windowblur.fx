@@ -1,0 +1,20 @@
+// Placeholder effect: the parameters WindowBlurShader sets for its blurred window passes.
+
+float SampleWeights[15];
+float2 SampleOffsets[15];
+int Border;
+
+sampler TextureSampler : register(s0);
+
+float4 PixelShaderFunction(float2 texCoord : TEXCOORD0) : COLOR0
+{
+    return tex2D(TextureSampler, texCoord + SampleOffsets[0]) * SampleWeights[0];
+}
+
+technique WindowBlur
+{
+    pass Pass1
+    {
+        PixelShader = compile ps_2_0 PixelShaderFunction();
+    }
+}

@@ -1,0 +1,43 @@
+using Guardian;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Guardian.Tests
+{
+    /// <summary>
+    /// Runs GuardianGame as the program does, fed the stand-in's standard-input commands, and
+    /// returns what it printed (the output of each `look`).
+    /// </summary>
+    static class GameDriver
+    {
+        public static string Play(string commands, string storageRoot = null)
+        {
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", storageRoot ?? NewStorageRoot());
+            TextReader oldIn = Console.In;
+            TextWriter oldOut = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetIn(new StringReader(commands));
+            Console.SetOut(output);
+            try
+            {
+                using (GuardianGame game = new GuardianGame())
+                {
+                    game.Run();
+                }
+            }
+            finally
+            {
+                Console.SetIn(oldIn);
+                Console.SetOut(oldOut);
+            }
+            return output.ToString();
+        }
+
+        public static string NewStorageRoot()
+        {
+            return Directory.CreateTempSubdirectory("guardian-storage").FullName;
+        }
+    }
+}
