@@ -242,15 +242,19 @@ namespace Microsoft.Xna.Framework.Graphics
                     CopyRuns(texels.AsSpan(rowStart + columns[first], last - first + 1), surface.AsSpan(index + first, last - first + 1), passes[0]);
                     continue;
                 }
-                for (int x = x0; x <= x1; x++, index++)
+                // A turned sprite's source offsets (u, v) step by (uStep, vStep) from pixel to pixel.
+                float px0 = x0 + 0.5f - sprite.Position.X;
+                float u = (px0 * cos + py * sin) / sprite.ScaleX + sprite.Origin.X, uStep = cos / sprite.ScaleX;
+                float v = (py * cos - px0 * sin) / sprite.ScaleY + sprite.Origin.Y, vStep = -sin / sprite.ScaleY;
+                for (int x = x0; x <= x1; x++, index++, u += uStep, v += vStep)
                 {
                     int texelIndex;
                     if (turned)
                     {
-                        float px = x + 0.5f - sprite.Position.X;
-                        int column = TexelColumn((px * cos + py * sin) / sprite.ScaleX + sprite.Origin.X, source, flip, texture.Width);
-                        int row = TexelRow((py * cos - px * sin) / sprite.ScaleY + sprite.Origin.Y, source, texture.Height);
-                        if (column < 0 || row < 0)
+                        if (u < 0f || v < 0f || u >= source.Width || v >= source.Height)
+                            continue;
+                        int column = source.X + (flip ? source.Width - 1 - (int)u : (int)u), row = source.Y + (int)v;
+                        if (column < 0 || row < 0 || column >= texture.Width || row >= texture.Height)
                             continue;
                         texelIndex = row * texture.Width + column;
                     }
