@@ -11,7 +11,7 @@ namespace Guardian.Tests
     /// </summary>
     static class GameDriver
     {
-        public static string Play(string commands, string storageRoot = null)
+        public static string Play(string commands, string storageRoot = null, GuardianGame game = null)
         {
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", storageRoot ?? NewStorageRoot());
@@ -22,9 +22,9 @@ namespace Guardian.Tests
             Console.SetOut(output);
             try
             {
-                using (GuardianGame game = new GuardianGame())
+                using (GuardianGame running = game ?? new GuardianGame())
                 {
-                    game.Run();
+                    running.Run();
                 }
             }
             finally
