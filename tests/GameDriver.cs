@@ -15,6 +15,9 @@ namespace Guardian.Tests
         {
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", storageRoot ?? NewStorageRoot());
+            // A new process starts with no owner; the last game's would otherwise stay in Globals.
+            Globals.GameOwner = null;
+            Globals.ControllingPlayer = null;
             TextReader oldIn = Console.In;
             TextWriter oldOut = Console.Out;
             StringWriter output = new StringWriter();

@@ -10,6 +10,43 @@ namespace Guardian.Tests
 {
     public class HighscoreTests
     {
+        /// <summary>The game as the program runs it, ended with a score once play has lasted 3 s.</summary>
+        class GameOverWithScore : GuardianGame
+        {
+            protected override void Update(GameTime gameTime)
+            {
+                base.Update(gameTime);
+                if (Globals.State.State == GameState.Playing && Globals.State.TotalGameTime >= 3 && !Globals.State.GameOver)
+                {
+                    Globals.State.Score = 4321;
+                    GameOver();
+                }
+            }
+        }
+
+        [Fact]
+        public void SignedInScoreAtGameOverIsOnTheGlobalPageAfterARestart()
+        {
+            string root = GameDriver.NewStorageRoot();
+            Guide.IsTrialMode = false;
+            try
+            {
+                // New Game, Single Player, Normal, Quick Start; game over; the high-score display
+                GameDriver.Play("wait 12\nsignin p1 Pat\nStart\nwait 3\nA\nwait 1\nA\nwait 1\nA\nwait 1\nA\nwait 30\n", root, new GameOverWithScore());
+                Assert.Equal(0, Globals.LastGlobalHighScoreIndex);
+
+                // Restarted: High Scores, X for the Global page
+                string screen = GameDriver.Play("wait 12\nsignin p1 Pat\nStart\nwait 3\nDPadDown\nwait 1\nA\nwait 2\nX\nwait 1\nlook\n", root);
+                Assert.Contains("G L O B A L   H I G H   S C O R E S   -   N o r m a l @", screen);
+                Assert.Contains("Pat @ (310, 183)", screen);
+                Assert.Contains("4,321 @ (974, 183)", screen);
+            }
+            finally
+            {
+                Guide.IsTrialMode = true;
+            }
+        }
+
         [Fact]
         public void EncodedScoreDecodesToTheSameScore()
         {
