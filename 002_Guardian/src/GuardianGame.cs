@@ -777,8 +777,15 @@ namespace Guardian
                     ChangeDifficultyValues();
                     Globals.MaxPlayers = 1;
                     Guide.IsScreenSaverEnabled = false;
-                    Player p = Globals.PlayerManager.CreatePlayer(Globals.ControllingPlayer.Index);
+                    Player p = Globals.PlayerManager.CreatePlayer(Globals.ControllingPlayer != null ?
+                        Globals.ControllingPlayer.Index : PlayerIndex.One);
                     p.AIControlled = true;
+                    if (Globals.GameOwner == null)
+                    {
+                        // From the title nobody owns the game yet: the AI player does.
+                        Globals.GameOwner = p;
+                        Globals.ControllingPlayer = p;
+                    }
                     Globals.PlayerManager.AddPlayer(p);
                     SetGameState(GameState.SignIn);
                     break;
