@@ -1,4 +1,3 @@
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Guardian.Tests
@@ -10,11 +9,6 @@ namespace Guardian.Tests
 
         // Two pads join and get ready: play starts.
         const string TwoPlayerGame = JoinScreen + "p1 A\nwait 0.5\np2 A\nwait 0.5\np1 A\nwait 0.5\np2 A\nwait 4\n";
-
-        static int Count(string screen, string text)
-        {
-            return Regex.Matches(screen, Regex.Escape(text + " @")).Count;
-        }
 
         [Fact]
         public void JoinedPadsThatAreAllReadyStartACooperativeGame()
@@ -29,11 +23,11 @@ namespace Guardian.Tests
             Assert.Equal(GameState.Playing, Globals.State.State);
             int join = screen.IndexOf("Wave: 1");
             string joinScreen = screen.Substring(0, join);
-            Assert.Equal(4, Count(joinScreen, "Controls: Controls 3"));   // pad 3 still not ready in both looks
-            Assert.Equal(4, Count(joinScreen, "Sign In"));          // pads 1 and 2 before they are ready; pad 3 signed in
+            Assert.Equal(4, GameDriver.Count(joinScreen, "Controls: Controls 3"));   // pad 3 still not ready in both looks
+            Assert.Equal(4, GameDriver.Count(joinScreen, "Sign In"));          // pads 1 and 2 before they are ready; pad 3 signed in
             Assert.Equal(3, Globals.PlayerManager.Players.Count);
             foreach (string name in new[] { "Player 1", "Player 2", "Cy", "Wave: 1   Score: 0" })
-                Assert.Equal(2, Count(screen.Substring(join), name));
+                Assert.Equal(2, GameDriver.Count(screen.Substring(join), name));
         }
 
         [Fact]
@@ -41,7 +35,7 @@ namespace Guardian.Tests
         {
             string screen = GameDriver.Play(JoinScreen + "p1 A\nwait 0.5\np1 A\nwait 0.5\nlook\n");
 
-            Assert.Equal(2, Count(screen, "Multiplayer games require at least two players."));
+            Assert.Equal(2, GameDriver.Count(screen, "Multiplayer games require at least two players."));
             Assert.False(Globals.PlayerManager.Players[0].ReadyForGame);
             Assert.Equal(GameState.PlayerJoin, Globals.State.State);
         }
@@ -59,7 +53,7 @@ namespace Guardian.Tests
         {
             string screen = GameDriver.Play(TwoPlayerGame + "unplug p2\nwait 1\nlook\nplug p2\nwait 2\nlook\n");
 
-            Assert.Equal(2, Count(screen, "Controller Disconnected"));
+            Assert.Equal(2, GameDriver.Count(screen, "Controller Disconnected"));
             Assert.Equal(GameState.Playing, Globals.State.State);
         }
 
@@ -71,7 +65,7 @@ namespace Guardian.Tests
                 "p2 Start\nwait 1\np2 DPadDown\nwait 0.5\np2 DPadDown\nwait 0.5\np2 DPadDown\nwait 0.5\np2 A\nwait 1\n" +
                 "p2 DPadDown\nwait 0.5\np2 DPadDown\nwait 0.5\np2 A\nwait 0.5\nlook\n");
 
-            Assert.Equal(2, Count(screen, "Vibration: Off"));
+            Assert.Equal(2, GameDriver.Count(screen, "Vibration: Off"));
             Assert.False(Globals.PlayerManager.Players[1].Preferences.VibrateEnabled);
             Assert.True(Globals.GameOwner.Preferences.VibrateEnabled);
         }

@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Guardian;
 using Xunit;
 
@@ -36,6 +37,12 @@ namespace Guardian.Tests
                 Console.SetOut(oldOut);
             }
             return output.ToString();
+        }
+
+        /// <summary>How often a string was printed by the looks (wrapped text compared as one line).</summary>
+        public static int Count(string screen, string text)
+        {
+            return Regex.Matches(Regex.Replace(screen, @"(?<!\))[ \t]*\r?\n", " "), Regex.Escape(text) + @"\s* @").Count;
         }
 
         public static string NewStorageRoot()

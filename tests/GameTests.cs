@@ -1,14 +1,9 @@
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Guardian.Tests
 {
     public class GameTests
     {
-        static int Count(string screen, string text)
-        {
-            return Regex.Matches(screen, Regex.Escape(text + " @")).Count;
-        }
 
         [Fact]
         public void StartReachesTitleThenMainMenuAndExitEndsThroughTrialScreen()
@@ -17,10 +12,10 @@ namespace Guardian.Tests
             // the last look finds the program gone, so each screen is seen once (text and shadow).
             string screen = GameDriver.Play("wait 12\nlook\nsignin p1 Ann\nStart\nwait 3\nlook\nDPadUp\nwait 0.5\nA\nwait 1\nlook\nB\nwait 5\nlook\n");
 
-            Assert.Equal(2, Count(screen, "Press Start to begin..."));
+            Assert.Equal(2, GameDriver.Count(screen, "Press Start to begin..."));
             foreach (string item in new[] { "New Game", "Continue Game", "High Scores", "Options", "Unlock Full Game", "How To Play", "Exit" })
-                Assert.Equal(2, Count(screen, item));
-            Assert.Equal(2, Count(screen, "Full Version Features"));
+                Assert.Equal(2, GameDriver.Count(screen, item));
+            Assert.Equal(2, GameDriver.Count(screen, "Full Version Features"));
         }
     }
 }

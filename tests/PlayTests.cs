@@ -55,28 +55,6 @@ namespace Guardian.Tests
             }
         }
 
-        static void PlayGame(Func<GuardianGame> newGame, string commands)
-        {
-            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
-            Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", GameDriver.NewStorageRoot());
-            TextReader oldIn = Console.In;
-            TextWriter oldOut = Console.Out;
-            Console.SetIn(new StringReader(commands));
-            Console.SetOut(new StringWriter());
-            try
-            {
-                using (GuardianGame game = newGame())
-                {
-                    game.Run();
-                }
-            }
-            finally
-            {
-                Console.SetIn(oldIn);
-                Console.SetOut(oldOut);
-            }
-        }
-
         static byte PlanetAlpha(Vector2 screenPoint)
         {
             Texture2D surface = Globals.Planet.crateredPlanetTexture;
@@ -89,7 +67,7 @@ namespace Guardian.Tests
         [Fact]
         public void AnAsteroidThatHitsThePlanetLeavesACraterWhereItHit()
         {
-            PlayGame(() => new AsteroidStrikeGame(), StartEasyGame + "wait 3\n");
+            GameDriver.Play(StartEasyGame + "wait 3\n", null, new AsteroidStrikeGame());
 
             // The asteroid's front (10 px ahead at scale 0.8) struck 72 px above the centre.
             Vector2 hit = Constants.PlanetPosition + new Vector2(0f, -72f);
@@ -124,7 +102,7 @@ namespace Guardian.Tests
         public void TheTractorBeamPullsAPowerupInAndRBSelectsIt()
         {
             PowerupDropGame.Dropped = null;
-            PlayGame(() => new PowerupDropGame(), StartEasyGame + "wait 10\nX\nwait 6\nRightShoulder\nwait 0.5\n");
+            GameDriver.Play(StartEasyGame + "wait 10\nX\nwait 6\nRightShoulder\nwait 0.5\n", null, new PowerupDropGame());
 
             Assert.True(PowerupDropGame.Dropped.Free);
             InventoryManager inventory = Globals.PlayerManager.Players[0].InventoryManager;

@@ -14,11 +14,6 @@ namespace Guardian.Tests
         // A on Normal, A on Quick Start: play has begun.
         const string PlayNormal = DifficultyMenu + "A\nwait 1\nA\nwait 1\n";
 
-        static int Count(string screen, string text)
-        {
-            return Regex.Matches(screen, Regex.Escape(text + " @")).Count;
-        }
-
         // The x of each "Player 1" the HUD drew, one per look (the first of the text and its shadow).
         static List<int> PlayerNameX(string screen)
         {
@@ -31,8 +26,8 @@ namespace Guardian.Tests
         {
             string screen = GameDriver.Play(PlayNormal + "look\nwait 4\n");
 
-            Assert.Equal(2, Count(screen, "L a u n c h i n g"));
-            Assert.Equal(2, Count(screen, "Wave: 1   Score: 0"));
+            Assert.Equal(2, GameDriver.Count(screen, "L a u n c h i n g"));
+            Assert.Equal(2, GameDriver.Count(screen, "Wave: 1   Score: 0"));
             Assert.Equal(GameState.Playing, Globals.State.State);
             Assert.True(Globals.AsteroidManager.AsteroidCount > 0);
         }
@@ -57,7 +52,7 @@ namespace Guardian.Tests
         {
             string screen = GameDriver.Play(DifficultyMenu + "DPadDown\nwait 1\nA\nwait 1\nlook\nB\nwait 1\n");
 
-            Assert.Equal(2, Count(screen, "Full Version Features"));
+            Assert.Equal(2, GameDriver.Count(screen, "Full Version Features"));
             Assert.Equal(GameState.MainMenu, Globals.State.State);
         }
 
@@ -85,7 +80,7 @@ namespace Guardian.Tests
             // 1 s waiting before play goes on, so about 3 + 1 + 1 s are played.
             string screen = GameDriver.Play(PlayNormal + "wait 2\nStart\nwait 3\nlook\nA\nwait 2\nStart\nwait 3\nStart\nwait 2\n");
 
-            Assert.Equal(2, Count(screen, "Resume"));
+            Assert.Equal(2, GameDriver.Count(screen, "Resume"));
             Assert.Equal(GameState.Playing, Globals.State.State);
             Assert.InRange(Globals.State.TotalGameTime, 4.5, 6.0);
             Assert.True(Globals.AsteroidManager.AsteroidCount > 0);
@@ -98,7 +93,7 @@ namespace Guardian.Tests
             string screen = GameDriver.Play(DifficultyMenu + "DPadUp\nwait 1\nA\nwait 1\nA\nwait 4\n" +
                 "Start\nwait 1\nDPadDown\nwait 0.5\nDPadDown\nwait 0.5\nA\nwait 1\nlook\nA\nwait 0.5\n");
 
-            Assert.Equal(2, Count(screen, "Restart Game?"));
+            Assert.Equal(2, GameDriver.Count(screen, "Restart Game?"));
             Assert.Equal(GameState.Playing, Globals.State.State);
             Assert.Equal(GameDifficulty.Easy, Globals.State.Difficulty);
             Assert.Equal(22, Constants.AsteroidsPerWave);
@@ -126,11 +121,11 @@ namespace Guardian.Tests
 
             foreach (string label in new[] { "Music: ", "Sound Effects: ", "Vibration: " })
             {
-                Assert.Equal(2, Count(screen, label + "On"));
-                Assert.Equal(2, Count(screen, label + "Off"));
+                Assert.Equal(2, GameDriver.Count(screen, label + "On"));
+                Assert.Equal(2, GameDriver.Count(screen, label + "Off"));
             }
-            Assert.Equal(2, Count(screen, "Controls: Default"));
-            Assert.Equal(2, Count(screen, "Controls: Controls 2"));
+            Assert.Equal(2, GameDriver.Count(screen, "Controls: Default"));
+            Assert.Equal(2, GameDriver.Count(screen, "Controls: Controls 2"));
             Assert.Equal(MusicState.Stopped, Globals.MusicState);
             Assert.Equal(ControllerSet.Set3, Globals.GameOwner.Controls.ControllerSet);
 

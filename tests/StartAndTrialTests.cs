@@ -1,4 +1,3 @@
-using System.Text.RegularExpressions;
 using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -18,12 +17,6 @@ namespace Guardian.Tests
         const string NoPurchase = "You must sign in with a profile that has permission to purchase content.";
         const string ReturnedToStart = "You are being returned to the start screen because the active gamer profile sign-in status has changed.";
 
-        static int Count(string screen, string text)
-        {
-            // Wrapped text is printed with line breaks; compare it as one line.
-            return Regex.Matches(Regex.Replace(screen, @"(?<!\))[ \t]*\r?\n", " "), Regex.Escape(text) + @"\s* @").Count;
-        }
-
         static void Write<T>(string root, string container, string file, T value)
         {
             string folder = Path.Combine(root, container);
@@ -38,8 +31,8 @@ namespace Guardian.Tests
             string root = GameDriver.NewStorageRoot();
             string screen = GameDriver.Play(TitleToMenu + "p3 A 0.01\nlook\nwait 2\nB\nwait 1\nlook\n", root);
 
-            Assert.Equal(2, Count(screen, "Loading..."));
-            Assert.Equal(2, Count(screen, "New Game"));   // B on pad 1 is not the owner's: still the menu
+            Assert.Equal(2, GameDriver.Count(screen, "Loading..."));
+            Assert.Equal(2, GameDriver.Count(screen, "New Game"));   // B on pad 1 is not the owner's: still the menu
             Assert.Equal((PlayerIndex.Three, GameState.MainMenu), (Globals.GameOwner.Index, Globals.State.State));
             Assert.Equal(DeviceSelectState.Selected, Globals.StorageManager.SelectingState);
             Assert.Equal(new[] { "Nova", "Comet", "Rookie" }, Globals.HighScoresNormal.Select(s => s.PlayerName));
@@ -86,8 +79,8 @@ namespace Guardian.Tests
 
             string screen = GameDriver.Play(TitleToMenu + "A\nwait 0.3\nlook\n", root);
 
-            Assert.Equal(2, Count(screen, "An error occurred during loading."));
-            Assert.Equal(2, Count(screen, "New Game"));
+            Assert.Equal(2, GameDriver.Count(screen, "An error occurred during loading."));
+            Assert.Equal(2, GameDriver.Count(screen, "New Game"));
             Assert.Equal(GameState.MainMenu, Globals.State.State);
             Assert.Equal("Nova", Globals.HighScoresNormal[0].PlayerName);
         }
@@ -97,7 +90,7 @@ namespace Guardian.Tests
         {
             string screen = GameDriver.Play(TitleToMenu + "p2 A\nwait 1\np2 B\nwait 1\nlook\n");
 
-            Assert.Equal(2, Count(screen, "Press Start to begin..."));
+            Assert.Equal(2, GameDriver.Count(screen, "Press Start to begin..."));
             Assert.Equal(GameState.SplashScreen, Globals.State.State);
             Assert.Null(Globals.GameOwner);
             Assert.Null(Globals.ControllingPlayer);
@@ -111,9 +104,9 @@ namespace Guardian.Tests
                 "signout p1\nwait 1\nlook\nA\nwait 1\nlook\n" +
                 "A\nwait 1\nsignin p1 Ann\nwait 1\nlook\n");
 
-            Assert.Equal(2, Count(screen, "New Game"));
-            Assert.Equal(4, Count(screen, ReturnedToStart));
-            Assert.Equal(2, Count(screen, "Press Start to begin..."));
+            Assert.Equal(2, GameDriver.Count(screen, "New Game"));
+            Assert.Equal(4, GameDriver.Count(screen, ReturnedToStart));
+            Assert.Equal(2, GameDriver.Count(screen, "Press Start to begin..."));
             Assert.Equal(GameState.RestartSplash, Globals.State.State);
         }
 
@@ -127,9 +120,9 @@ namespace Guardian.Tests
                 "signin p1 Ann\nwait 1\nA\nwait 1\nA\nwait 2\n" + unlock + "look\n" +
                 "DPadUp\nwait 0.5\nDPadUp\nwait 0.5\nDPadUp\nwait 0.5\nA\nwait 1\nA\nwait 1\nlook\n");
 
-            Assert.Equal(2, Count(screen, NoPurchase));
-            Assert.Equal(4, Count(screen, "Unlock Full Game"));
-            Assert.Equal(2, Count(screen, "Buy Now"));
+            Assert.Equal(2, GameDriver.Count(screen, NoPurchase));
+            Assert.Equal(4, GameDriver.Count(screen, "Unlock Full Game"));
+            Assert.Equal(2, GameDriver.Count(screen, "Buy Now"));
             Assert.Equal(GameState.WhyBuy, Globals.State.State);
             Assert.True(Guide.IsTrialMode);
         }
@@ -140,10 +133,10 @@ namespace Guardian.Tests
             string screen = GameDriver.Play(TitleToMenu + "A\nwait 1\nDPadDown\nwait 0.5\nA\nwait 1\nlook\nB\nwait 1\n" +
                 "DPadUp\nwait 0.5\nA\nwait 1\nA\nwait 1\nDPadDown\nwait 0.5\nA\nwait 1\nlook\nB\nwait 1\nlook\n");
 
-            Assert.Equal(4, Count(screen, "Full Version Features"));
-            Assert.Equal(4, Count(screen, "Unlock Hard and Legendary difficulties."));
-            Assert.Equal(4, Count(screen, "Back to Menu"));
-            Assert.Equal(2, Count(screen, "New Game"));
+            Assert.Equal(4, GameDriver.Count(screen, "Full Version Features"));
+            Assert.Equal(4, GameDriver.Count(screen, "Unlock Hard and Legendary difficulties."));
+            Assert.Equal(4, GameDriver.Count(screen, "Back to Menu"));
+            Assert.Equal(2, GameDriver.Count(screen, "New Game"));
             Assert.Equal((GameState.MainMenu, GameDifficulty.Normal), (Globals.State.State, Globals.State.Difficulty));
         }
 
@@ -155,9 +148,9 @@ namespace Guardian.Tests
             {
                 string screen = GameDriver.Play(TitleToMenu + "A\nwait 1\nlook\nDPadUp\nwait 0.5\nA\nwait 1\nlook\nwait 3\nA\nwait 1\nlook\n");
 
-                Assert.Equal(0, Count(screen, "Unlock Full Game"));
-                Assert.Equal(0, Count(screen, "Full Version Features"));
-                Assert.Equal(2, Count(screen, "New Game"));   // the last look is never reached
+                Assert.Equal(0, GameDriver.Count(screen, "Unlock Full Game"));
+                Assert.Equal(0, GameDriver.Count(screen, "Full Version Features"));
+                Assert.Equal(2, GameDriver.Count(screen, "New Game"));   // the last look is never reached
                 Assert.Equal(GameState.QuitApp, Globals.State.State);
             }
             finally
@@ -193,8 +186,8 @@ namespace Guardian.Tests
                 Console.SetOut(oldOut);
             }
 
-            Assert.Equal(2, Count(output.ToString(), "An error has occurred: The planet cracked."));
-            Assert.Equal(2, Count(output.ToString(), "Press any button to exit."));
+            Assert.Equal(2, GameDriver.Count(output.ToString(), "An error has occurred: The planet cracked."));
+            Assert.Equal(2, GameDriver.Count(output.ToString(), "Press any button to exit."));
         }
     }
 }
