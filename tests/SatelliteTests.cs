@@ -93,7 +93,7 @@ namespace Guardian.Tests
             SatelliteGame game = new SatelliteGame();
             game.ActAt = 6f;
             game.Act = () => Globals.Game.GameOver();
-            GameDriver.Play(NewEasyGame + "wait 25\nquit\n", null, game);
+            string screen = GameDriver.Play(NewEasyGame + "wait 20\nlook\nquit\n", null, game);
 
             Frame crashing = game.Frames.Find(f => f.Crashing);
             Frame exploded = game.Frames.Find(f => f.DeathSequenceOver);
@@ -108,6 +108,8 @@ namespace Guardian.Tests
             Assert.True(game.Frames[entry].PlanetDieTime >= 2f);
             Assert.True(game.Frames[entry - 1].PlanetDieTime < 2f);
             Assert.Equal(GameState.Playing, game.Frames[entry - 1].State);
+            // In trial the entry records nothing and says so
+            Assert.Contains("Purchase the full game to enable high score tracking. @", screen);
         }
     }
 }
