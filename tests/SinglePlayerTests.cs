@@ -24,10 +24,12 @@ namespace Guardian.Tests
         [Fact]
         public void NewSinglePlayerGameLaunchesTheSatelliteAndAsteroidsCome()
         {
-            string screen = GameDriver.Play(PlayNormal + "look\nwait 4\n");
+            // Start on Quick Start, as its hint says, begins play unpaused.
+            string screen = GameDriver.Play(DifficultyMenu + "A\nwait 1\nStart\nwait 1\nlook\nwait 4\n");
 
             Assert.Equal(2, GameDriver.Count(screen, "L a u n c h i n g"));
             Assert.Equal(2, GameDriver.Count(screen, "Wave: 1   Score: 0"));
+            Assert.Equal(0, GameDriver.Count(screen, "Resume"));
             Assert.Equal(GameState.Playing, Globals.State.State);
             Assert.True(Globals.AsteroidManager.AsteroidCount > 0);
         }

@@ -2660,6 +2660,7 @@ namespace Guardian
                 {
                     CameraToPlay();
                     SetGameState(GameState.Starting);
+                    return true;
                 }
             }
 
