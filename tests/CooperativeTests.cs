@@ -23,7 +23,7 @@ namespace Guardian.Tests
             Assert.Equal(GameState.Playing, Globals.State.State);
             int join = screen.IndexOf("Wave: 1");
             string joinScreen = screen.Substring(0, join);
-            Assert.Equal(4, GameDriver.Count(joinScreen, "Controls: Controls 3"));   // pad 3 still not ready in both looks
+            Assert.Equal(4, GameDriver.Count(joinScreen, "Controls: Controls 2"));   // pad 3 still not ready in both looks
             Assert.Equal(4, GameDriver.Count(joinScreen, "Sign In"));          // pads 1 and 2 before they are ready; pad 3 signed in
             Assert.Equal(3, Globals.PlayerManager.Players.Count);
             foreach (string name in new[] { "Player 1", "Player 2", "Cy", "Wave: 1   Score: 0" })

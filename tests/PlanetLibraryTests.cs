@@ -118,6 +118,26 @@ namespace Guardian.Tests
         }
 
         [Fact]
+        public void AsteroidDrawHandsItsWorldMatrixToTheShader()
+        {
+            using Game game = NewGame();
+            Effect rock = LoadEffect(game, "asteroid", "float4x4 WorldViewProjectionMatrix; float4x4 WorldMatrix; float3 EyePosition; float3 LightPosition; float4 Color; texture RockTexture;");
+            Asteroid asteroid = new Asteroid(game.GraphicsDevice, 10f, rock);
+            asteroid.Initialize();
+            CubeFace.CreatePatchIndices(game.GraphicsDevice);
+
+            Vector3 camera = new Vector3(0, 0, 100);
+            Matrix world = Matrix.CreateRotationY(0.5f) * Matrix.CreateTranslation(30f, 0f, 0f);
+            Matrix view = Matrix.CreateLookAt(camera, Vector3.Zero, Vector3.Up);
+            asteroid.SetCameraValues(camera, world, view, Matrix.Identity);
+            asteroid.Draw();
+
+            Assert.Equal(world, rock.Parameters["WorldMatrix"].Value);
+            Assert.Equal(world * view, rock.Parameters["WorldViewProjectionMatrix"].Value);
+            Assert.Equal(camera, rock.Parameters["EyePosition"].Value);
+        }
+
+        [Fact]
         public void EarthPlanetDrawsGroundAndWaterWithItsAlpha()
         {
             using Game game = NewGame();

@@ -165,6 +165,19 @@ namespace Guardian.Tests
         }
 
         [Fact]
+        public void TheAIsSegmentAndCircleTestFindsOnlyRealIntersections()
+        {
+            Vector2 first, second;
+            // A crossing: both points lie on the segment.
+            Assert.True(Tools.LineCircleIntersect(new Vector2(20f, 0f), 10f, new Vector2(-5f, 0f), new Vector2(50f, 0f), out first, out second));
+            Assert.Equal((new Vector2(10f, 0f), new Vector2(30f, 0f)), (first, second));
+            // A miss, and a tangent beyond the segment's end, over a segment around the origin.
+            Assert.False(Tools.LineCircleIntersect(new Vector2(100f, 100f), 10f, new Vector2(-5f, -5f), new Vector2(50f, 5f), out first, out second));
+            Assert.False(Tools.LineCircleIntersect(new Vector2(20f, 10f), 10f, new Vector2(-5f, 0f), new Vector2(5f, 0f), out first, out second));
+            Assert.Equal((new Vector2(20f, 0f), Vector2.Zero), (first, second));
+        }
+
+        [Fact]
         public void AMissileLockedOnTheEnemyShipFindsItByTheShipsID()
         {
             using (GuardianGame game = new GuardianGame())

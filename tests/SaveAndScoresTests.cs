@@ -169,6 +169,32 @@ namespace Guardian.Tests
             }
         }
 
+        [Fact]
+        public void AGameRemovedAtGameOverStaysRemovedWhenPreferencesAreSavedAfter()
+        {
+            // The saved planet has lost its centre. Continued, it is quit and saved again, then
+            // continued (the main menu keeps Continue Game selected) and resumed: the game is over
+            // at once and its save is removed. Options and back to the main menu (up from New
+            // Game: Exit, How To Play, Options) saves preferences.
+            string root = CopySavedGame("Easy", 500, 256, 256, 40);
+            Guide.IsTrialMode = false;
+            try
+            {
+                GameDriver.Play(ToContinue + "DPadUp\nwait 1\nA\nwait 1\nA\nwait 5\n" +
+                    "A\nwait 1\nA\nwait 3\nA\nwait 25\nB\nwait 1\n" +
+                    "DPadUp\nwait 1\nDPadUp\nwait 1\nDPadUp\nwait 1\nA\nwait 1\nB\nwait 10\n", root);
+
+                Assert.Equal(GameState.MainMenu, Globals.State.State);
+                Assert.True(File.Exists(Path.Combine(Container(root), "Preferences.xml")));
+                Assert.False(File.Exists(Path.Combine(Container(root), "SavedGameSingle.xml")));
+                Assert.False(Globals.SavedGameSingleExists);
+            }
+            finally
+            {
+                Guide.IsTrialMode = true;
+            }
+        }
+
         /// <summary>
         /// The strings seen under each high-score heading, keyed by the heading.
         /// </summary>

@@ -70,12 +70,14 @@ namespace Guardian.Tests
             Assert.False(Globals.SavedGameCooperativeExists);
         }
 
-        [Fact]
-        public void UnreadableHighScoresFallBackToSampleScoresWithAnErrorAndStillReachTheMenu()
+        [Theory]
+        [InlineData("not xml")]
+        [InlineData("<ArrayOfArrayOfHighScore><ArrayOfHighScore /></ArrayOfArrayOfHighScore>")]   // one table of eight
+        public void UnreadableHighScoresFallBackToSampleScoresWithAnErrorAndStillReachTheMenu(string file)
         {
             string root = GameDriver.NewStorageRoot();
             Directory.CreateDirectory(Path.Combine(root, "Guardian Local Scores"));
-            File.WriteAllText(Path.Combine(root, "Guardian Local Scores", "HighScores.xml"), "not xml");
+            File.WriteAllText(Path.Combine(root, "Guardian Local Scores", "HighScores.xml"), file);
 
             string screen = GameDriver.Play(TitleToMenu + "A\nwait 0.3\nlook\n", root);
 

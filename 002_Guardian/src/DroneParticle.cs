@@ -49,6 +49,7 @@ namespace Guardian
             this.SetSaveData(saveData.SpriteData);
             this.Active = saveData.Active;
             this.alpha = saveData.Alpha;
+            this.AtTarget = saveData.AtTarget;
             this.lateralDirection = saveData.LateralDirection;
             this.lateralOffset = saveData.LateralOffset;
             this.OffsetPosition = saveData.OffsetPosition.AsVector2();

@@ -2497,7 +2497,7 @@ namespace Guardian
                         if (player != null && player.JoinedGame)
                         {
                             int newValue = (int)player.Controls.ControllerSet;
-                            newValue = (newValue + 1) % 2;
+                            newValue = (newValue + 1) % 3;
                             Tools.UpdateControlsFromControllerSet(player, (ControllerSet)newValue);
                             PlayMenuClick();
                             retval = true;

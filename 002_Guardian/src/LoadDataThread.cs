@@ -86,7 +86,7 @@ namespace Guardian
                         }
                         catch (Exception e)
                         {
-                            ErrorMessage = e.InnerException.Message;
+                            ErrorMessage = (e.InnerException ?? e).Message;
                             HighScoresEasy = new List<HighScore>();
                             HighScoresNormal = new List<HighScore>();
                             HighScoresHard = new List<HighScore>();
@@ -118,7 +118,7 @@ namespace Guardian
                         }
                         catch (Exception e)
                         {
-                            ErrorMessage = e.InnerException.Message;
+                            ErrorMessage = (e.InnerException ?? e).Message;
                             sampleScores = true;
                         }
                     }

@@ -137,12 +137,13 @@ namespace Guardian
         public void NextMenuItem(int startingMenuItem)
         {     
             int index = startingMenuItem;
+            int tried = 0;
 
-            // skip any inactive menu items
+            // skip any inactive menu items, stopping once every item has been tried
             do
             {
                 index = (index + 1) % menuItems.Count;
-            } while (MenuItemEnabled(index) == false);
+            } while (MenuItemEnabled(index) == false && ++tried < menuItems.Count);
 
             SelectMenuItem(index);
         }
@@ -155,13 +156,14 @@ namespace Guardian
         public void PreviousMenuItem()
         {
             int index = SelectedIndex;
-            // Skip any inactive menu items
+            int tried = 0;
+            // Skip any inactive menu items, stopping once every item has been tried
             do
             {
                 index--;
                 if (index < 0)
                     index = menuItems.Count - 1;
-            } while (MenuItemEnabled(index) == false);
+            } while (MenuItemEnabled(index) == false && ++tried < menuItems.Count);
 
             SelectMenuItem(index);
         }

@@ -477,6 +477,10 @@ namespace Guardian
 
             point = PointToTexture(point);
 
+            // Points outside the texture hold no ground, as PointCollision finds.
+            if ((point.X < 0) || (point.X >= Constants.PlanetDataSize.X) || (point.Y < 0) || (point.Y >= Constants.PlanetDataSize.Y))
+                return true;
+
             var color = planetTextureData[((int)point.Y * Constants.PlanetDataSize.Y) + (int)point.X];
 
             return (color.A == 0);

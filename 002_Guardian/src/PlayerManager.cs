@@ -71,6 +71,11 @@ namespace Guardian
         {
             players.Remove(player);
 
+            if (nextPowerupRecipientIndex >= players.Count)
+            {
+                nextPowerupRecipientIndex = 0;
+            }
+
             if (players.Count == 1)
             {
                 players[0].ReadyForGame = false;

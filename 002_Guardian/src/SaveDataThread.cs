@@ -94,7 +94,7 @@ namespace Guardian
                             }
                             catch (Exception e)
                             {
-                                ErrorMessage = e.InnerException.Message;
+                                ErrorMessage = (e.InnerException ?? e).Message;
                                 ThreadComplete = 2;
                                 return;
                             }
@@ -124,7 +124,7 @@ namespace Guardian
                         }
                         catch (Exception e)
                         {
-                            ErrorMessage = e.InnerException.Message;
+                            ErrorMessage = (e.InnerException ?? e).Message;
                             ThreadComplete = 2;
                             return;
                         }

@@ -490,7 +490,8 @@ namespace Guardian
 					break;
 
 				case MusicState.Resumed:
-					//If the cue is there and paused, then fade in and resume...
+					//If the cue is there and paused, then fade in and resume; a pause fade-out
+					//still running is turned back into a fade-in...
 					if (this.music != null)
 					{
 						if (this.music.IsPaused)
@@ -499,6 +500,10 @@ namespace Guardian
 							// The fade-in continues from the volume the pause fade left, normally
 							// 0, so the song rises back over ticks totalling 2.
 							this.music.Resume();
+						}
+						else if (this.musicFadeIncrement < 0.0f)
+						{
+							StartMusicFadeIn();
 						}
 					}
 					break;

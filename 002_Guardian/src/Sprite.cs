@@ -226,6 +226,7 @@ namespace Guardian
             DelayTime = sprite.DelayTime;
             Gravity = sprite.Gravity;
             Targeted = sprite.Targeted;
+            PassedShield = sprite.PassedShield;
             Offscreen = sprite.Offscreen;
             Visible = sprite.Visible;
             FreeWhenOffScreen = sprite.FreeWhenOffScreen;

@@ -189,7 +189,11 @@ namespace Guardian
 
         public void Update()
         {
-            animators[currentAnimator].Update();
+            // Before Start, or with no animators, there is nothing to run.
+            if (currentAnimator >= 0 && currentAnimator < animators.Count)
+            {
+                animators[currentAnimator].Update();
+            }
         }
     }
 }

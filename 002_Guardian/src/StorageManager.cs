@@ -401,6 +401,8 @@ namespace Guardian
 				{
 					saveDataThread.Game = null;
 					saveDataThread.PlanetData = null;
+					// No game is written by this save, so none is to be taken up when it ends.
+					this.saveGame = null;
 				}
 				if (saveHighScoreData)
 				{
@@ -438,10 +440,12 @@ namespace Guardian
 			catch (Microsoft.Xna.Framework.GamerServices.GamerServicesNotAvailableException e)
 			{
 				e.ToString();
+				deviceSelectState = DeviceSelectState.Select;
 			}
 			catch (Microsoft.Xna.Framework.GamerServices.GuideAlreadyVisibleException e)
 			{
 				e.ToString();
+				deviceSelectState = DeviceSelectState.Select;
 			}
 		}
 		/// <summary>

@@ -539,10 +539,12 @@ namespace Guardian
             {
                 intersection1 = Vector2.Zero;
                 intersection2 = Vector2.Zero;
+                return false;
             }
 
+            // A tangent has only the first point; the zero placeholder is no intersection.
             return PointWithinSegment(p1, p2, intersection1)
-                || PointWithinSegment(p1, p2, intersection2);
+                || (deter > 0 && PointWithinSegment(p1, p2, intersection2));
         }
 
         public static bool PointWithinSegment(Vector2 p1, Vector2 p2, Vector2 point)

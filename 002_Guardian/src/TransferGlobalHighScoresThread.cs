@@ -112,9 +112,11 @@ namespace Guardian
                 }
 
             }
-            catch
+            catch (Exception ex)
             {
-                // Reached when setting affinity, taking the lock or opening the container throws.
+                // Reached when setting affinity, taking the lock or opening the container throws;
+                // the message is kept as the save path keeps it.
+                ErrorMessage = (ex.InnerException ?? ex).Message;
                 ThreadComplete = 2;    // indicate error occured
             }
         }

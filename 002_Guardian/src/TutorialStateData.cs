@@ -40,6 +40,8 @@ public class TutorialStateData
         DrawSatellite = state.DrawSatellite;
         DrawTarget = state.DrawTarget;
         TargetPosition = state.TargetPosition;
+        PlanetHits = state.PlanetHits;
+        Waiting = state.Waiting;
         TutorialMode = state.TutorialMode;
         DrawHud = state.DrawHud;
         AllowTargetMove = state.AllowTargetMove;
@@ -47,6 +49,8 @@ public class TutorialStateData
         AllowSecondaryFire = state.AllowSecondaryFire;
         AllowTractorBeam = state.AllowTractorBeam;
         AllowInventory = state.AllowInventory;
+        AllowPrimarySelect = state.AllowPrimarySelect;
+        AllowSecondarySelect = state.AllowSecondarySelect;
     }
 }
 }

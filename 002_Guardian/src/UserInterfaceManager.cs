@@ -666,7 +666,7 @@ namespace Guardian
                 font = currentFont;    
             }
 
-            fSprites.DrawString(font, line, position + Constants.TextShadowOffset, new Color(0, 0, 0, alpha), 0f, Vector2.Zero,  scale, SpriteEffects.None, 0f);
+            fSprites.DrawString(font, line, position + shadowOffset, new Color(0, 0, 0, alpha), 0f, Vector2.Zero,  scale, SpriteEffects.None, 0f);
             fSprites.DrawString(font, line, position, new Color(textColor, alpha), 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);  
         }
 
@@ -1153,10 +1153,11 @@ namespace Guardian
 
                     SetCurrentFont(arial14);
                     SetShadowOffset(Constants.TextShadowOffset);
-                    WriteWrapped("thanks", "Thank you to all of the play testers and reviewers who helped improve Guardian, and to those in the forums who were always very helpful.\n\n\nAnd to my wife and kids for letting me spend countless hours on this project.", bounds.Width);
+                    WriteWrapped("thanks", "Thank you to all of the play testers and reviewers who helped improve Guardian, and to those in the forums who were always very helpful.\n\n\nAnd to my wife and kids for letting me spend countless hours on this project.", wrapWidth);
                     break;
             }
 
+            SetShadowOffset(Constants.TextShadowOffset);
             DrawString(arial14, "Previous", new Vector2(bounds.Left + 100, bounds.Bottom - 42));
             fSprites.DrawString(controllerFont, "-", new Vector2(bounds.Left + 10, bounds.Bottom - 58), new Color(1f, 1f, 1f, windowAlpha), 0f, Vector2.Zero, .35f, SpriteEffects.FlipHorizontally, 0f);
             DrawString(arial14, "Next", new Vector2(bounds.Left + 227, bounds.Bottom - 42));

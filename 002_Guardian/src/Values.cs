@@ -116,7 +116,7 @@ namespace Guardian
         /// </summary>
         public DualIntValue()
         {
-            FormatValue = "{0:#,##0    1:#,##0}";
+            FormatValue = "{0:#,##0}/{1:#,##0}";
         }
 
         /// <summary>

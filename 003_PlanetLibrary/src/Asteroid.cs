@@ -61,7 +61,7 @@ namespace PlanetLibrary
         public void AsteroidSetShaderParameters(Sphere sphere)
         {
             Shader.Parameters["WorldViewProjectionMatrix"].SetValue(WorldViewProjectionMatrix);
-            Shader.Parameters["WorldMatrix"].SetValue(Matrix.Identity);
+            Shader.Parameters["WorldMatrix"].SetValue(WorldMatrix);
             Shader.Parameters["EyePosition"].SetValue(CameraPosition);
             Shader.Parameters["LightPosition"].SetValue(LightPosition);
             Shader.Parameters["Color"].SetValue(Color.ToVector4());

@@ -33,21 +33,24 @@ namespace AlvaVio.Sprites
         {
             this.texture = content.Load<Texture2D>(resourceName);
 
-            Stream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read);
-            XmlSerializer ser = new XmlSerializer(typeof(List<SpriteDefinition>));
-            // The reader resolves no external resources while it parses the definition list.
-            XmlReader reader = XmlReader.Create(stream, new XmlReaderSettings { XmlResolver = null });
-            List<SpriteDefinition> spriteList = (List<SpriteDefinition>)ser.Deserialize(reader);
-
-            sprites = new Dictionary<string,SpriteDefinition>();
-            foreach (SpriteDefinition sprite in spriteList)
+            // The stream is closed however the reading ends.
+            using (Stream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
             {
-                sprite.Texture = texture;
-                // Each definition gets the sheet texture; a repeated name makes Add throw.
-                sprites.Add(sprite.Name, sprite);
-            }
+                XmlSerializer ser = new XmlSerializer(typeof(List<SpriteDefinition>));
+                // The reader resolves no external resources while it parses the definition list.
+                XmlReader reader = XmlReader.Create(stream, new XmlReaderSettings { XmlResolver = null });
+                List<SpriteDefinition> spriteList = (List<SpriteDefinition>)ser.Deserialize(reader);
 
-            stream.Close();
+                sprites = new Dictionary<string,SpriteDefinition>();
+                foreach (SpriteDefinition sprite in spriteList)
+                {
+                    sprite.Texture = texture;
+                    // Each definition gets the sheet texture; a repeated name makes Add throw.
+                    sprites.Add(sprite.Name, sprite);
+                }
+
+                stream.Close();
+            }
         }
 
         public void Load(Texture2D texture, List<SpriteDefinition> sprites)
