@@ -490,8 +490,9 @@ namespace Guardian
 					break;
 
 				case MusicState.Resumed:
-					//If the cue is there and paused, then fade in and resume; a pause fade-out
-					//still running is turned back into a fade-in...
+					//If the cue is there and paused, then fade in and resume; if it is still
+					//playing, a pause fade-out still running is turned back into a fade-in
+					//(StartMusicFadeIn does nothing once the music is at full volume)...
 					if (this.music != null)
 					{
 						if (this.music.IsPaused)
@@ -501,7 +502,7 @@ namespace Guardian
 							// 0, so the song rises back over ticks totalling 2.
 							this.music.Resume();
 						}
-						else if (this.musicFadeIncrement < 0.0f)
+						else
 						{
 							StartMusicFadeIn();
 						}
