@@ -304,10 +304,10 @@ namespace PlanetLibrary
         {
 
             //create VertexData constants, re-use for loops.
-            float dx = (float)(1f / (Width - 1));
+            float dx = 1f / (Width - 1);
             // Texture coordinates advance by 1/(Width-1) per column and 1/(Height-1) per row, so
             // they run from 0 at the first column and row to 1 at the last, like the positions.
-            float dy = (float)(1f / (Height - 1));
+            float dy = 1f / (Height - 1);
             float x = 0;
             float y = 0;
 

@@ -280,7 +280,7 @@ namespace PlanetLibrary
 			sphere.Shader.Parameters["xWaveLength"].SetValue(0.2f); // wave length
 			sphere.Shader.Parameters["xWaveHeight"].SetValue(0.5f); // wave height
 			sphere.Shader.Parameters["xWindForce"].SetValue(0.5f); // wind force
-			sphere.Shader.Parameters["xTime"].SetValue((float)ElapsedTime * 0.1f);
+			sphere.Shader.Parameters["xTime"].SetValue(ElapsedTime * 0.1f);
 
 			atmosphereParameters.ResolveParameters(sphere.Shader);
 		}
