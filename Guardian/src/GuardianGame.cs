@@ -1025,7 +1025,7 @@ namespace Guardian
             Globals.State.PlanetHits = 0;
             Globals.State.WaveScore = 0;
             Globals.State.WaveShips = 0;
-            Globals.State.Population = 12.1f;
+            Globals.State.Population = Constants.InitialPopulation;
             if (Guide.IsTrialMode)
             {
                 Globals.State.Wave = 1;
@@ -1036,16 +1036,16 @@ namespace Guardian
             }
             Globals.State.WaveAsteroids = 0;
             Globals.State.WaitForWaveEnd = false;
-            Globals.State.ShipFireInterval = 5f;
-            Globals.State.ShipMoveSpeed = 10f;
+            Globals.State.ShipFireInterval = Constants.ShipInitialFireInterval;
+            Globals.State.ShipMoveSpeed = Constants.ShipInitialMoveSpeed;
             Globals.State.AsteroidSpeed = Constants.InitialAsteroidSpeed;
             for (int i = 1; i < Globals.State.Wave; i++)
             {
                 Globals.State.ShipFireInterval *= Constants.ShipFireIntervalMultiplier;
-                Globals.State.ShipMoveSpeed *= 1.05f;
+                Globals.State.ShipMoveSpeed *= Constants.ShipMoveSpeedMultiplier;
                 Globals.State.AsteroidSpeed *= Constants.AsteroidSpeedMultiplier;
             }
-            Globals.State.ShieldChargeRate = 0.0025f;
+            Globals.State.ShieldChargeRate = Constants.BasicShieldChargeRate;
             Globals.State.ShieldChargeMax = 1f;
             Globals.State.ShieldCharge = Globals.State.ShieldChargeMax;
         }
@@ -1078,7 +1078,7 @@ namespace Guardian
             bool updateScore, int bonusScore)
         {
             ExplosionSize size = ExplosionSize.Normal;
-            if (asteroid.Scale == 1.3f)
+            if (asteroid.Scale == Constants.AsteroidLargeScale)
             {
                 size = ExplosionSize.Large;
             }
@@ -1128,7 +1128,7 @@ namespace Guardian
                 {
                     int points;
 
-                    if (asteroid.Scale == 0.8f)
+                    if (asteroid.Scale == Constants.AsteroidSmallScale)
                     {
                         points = 10 * Globals.State.Wave;
                         Globals.State.Score += points;
@@ -1241,8 +1241,8 @@ namespace Guardian
             Globals.State.AsteroidSpeed = Math.Min(Globals.State.AsteroidSpeed, Constants.MaxAsteroidSpeed);
             Globals.State.ShipFireInterval *= Constants.ShipFireIntervalMultiplier;
             Globals.State.ShipFireInterval = Math.Max(Globals.State.ShipFireInterval, Constants.ShipMinFireInterval);
-            Globals.State.ShipMoveSpeed *= 1.05f;
-            Globals.State.ShipMoveSpeed = Math.Min(Globals.State.ShipMoveSpeed, 30f);
+            Globals.State.ShipMoveSpeed *= Constants.ShipMoveSpeedMultiplier;
+            Globals.State.ShipMoveSpeed = Math.Min(Globals.State.ShipMoveSpeed, Constants.ShipMaxMoveSpeed);
             Globals.State.AsteroidSpawnTime = 0f;
             Globals.State.ShieldCharge = Math.Min(Globals.State.ShieldCharge + 0.25f,
                 Globals.State.ShieldChargeMax);
@@ -1657,7 +1657,7 @@ namespace Guardian
                     if (asteroid.Free || asteroid.DieTime >= 0) continue;
                     Vector2 tempDistance = projectile.Position - asteroid.Position;
                     distance = tempDistance.Length();
-                    if (distance < 18f * asteroid.Scale)
+                    if (distance < Constants.AsteroidCollisionRadius * asteroid.Scale)
                     {
                         asteroid.Life--;
                         if (asteroid.Life <= 0)
@@ -1756,7 +1756,7 @@ namespace Guardian
             {
                 if (asteroid.Free) continue;
                 if (asteroid.DieTime >= 0) continue;
-                if (Tools.LineCircleIntersect(asteroid.Position, 18f * asteroid.Scale, p1, p2))
+                if (Tools.LineCircleIntersect(asteroid.Position, Constants.AsteroidCollisionRadius * asteroid.Scale, p1, p2))
                 {
                     KillAsteroid(asteroid, asteroid.Position, true, bonusPoints,
                         ExplosionSize.None);
@@ -1870,7 +1870,7 @@ namespace Guardian
                     Vector2 diff = projectile.Position - asteroid.Position;
                     distance = diff.Length();
 
-                    if (distance < 18f * asteroid.Scale)
+                    if (distance < Constants.AsteroidCollisionRadius * asteroid.Scale)
                     {
                         asteroid.Life = 0f;
                         KillAsteroid(asteroid, projectile.Position,
@@ -2053,7 +2053,7 @@ namespace Guardian
                     if (asteroid.Free || asteroid.DieTime >= 0) continue;
                     tempDistance = projectile.Position - asteroid.Position;
                     distance = tempDistance.Length();
-                    if (distance < 18f * asteroid.Scale)
+                    if (distance < Constants.AsteroidCollisionRadius * asteroid.Scale)
                     {
                         asteroid.Life -=
                             projectile.OwningPlayer.InventoryManager.
@@ -2134,7 +2134,7 @@ namespace Guardian
                     if (asteroid.Free || asteroid.DieTime >= 0) continue;
                     Vector2 tempDistance = missile.Position - asteroid.Position;
                     distance = tempDistance.Length();
-                    if (distance < 18f * asteroid.Scale)
+                    if (distance < Constants.AsteroidCollisionRadius * asteroid.Scale)
                     {
                         asteroid.Life = 0f;
                         KillAsteroid(asteroid, missile.Position, true, 0, ExplosionSize.Large);
@@ -2204,7 +2204,7 @@ namespace Guardian
                 if (distance < 110f && !asteroid.PassedShield)
                 {
                     float damage;
-                    if (asteroid.Scale == 0.8f)
+                    if (asteroid.Scale == Constants.AsteroidSmallScale)
                     {
                         damage = 0.2f;
                     }
@@ -2242,7 +2242,7 @@ namespace Guardian
                         {
                             Globals.PlayerManager.VibratePlayers();
                         }
-                        if (asteroid.Scale == 0.8f)
+                        if (asteroid.Scale == Constants.AsteroidSmallScale)
                         {
                             Globals.Planet.AddCrater(front, CraterSize.Normal);
                         }
@@ -2262,7 +2262,7 @@ namespace Guardian
                 {
                     tempDistance = asteroid.Position - Globals.Satellite.Position;
                     distance = tempDistance.Length();
-                    if (distance < 18 * asteroid.Scale * 1.35f)
+                    if (distance < Constants.AsteroidCollisionRadius * asteroid.Scale * 1.35f)
                     {
                         KillAsteroid(asteroid, asteroid.Position, false, 0);
                         Globals.PlayerManager.VibratePlayers();
@@ -2549,8 +2549,7 @@ namespace Guardian
                     if (Globals.InputManager.KeyPressed(index, Buttons.Start) ||
                         Globals.InputManager.KeyPressed(index, Buttons.A))
                     {
-                        Player newPlayer = Globals.PlayerManager.CreatePlayer(index);
-                        Globals.GameOwner = newPlayer;
+                        Globals.GameOwner = Globals.PlayerManager.CreatePlayer(index);
 
                         Globals.GameOwner.Index = index;
                         Globals.GameOwner.IndexSet = true;
@@ -3300,7 +3299,7 @@ namespace Guardian
             float alpha = 1f;
             if (Globals.State.DeathSequenceOver)
             {
-                alpha = 1f - (Globals.State.PlanetDieTime / 2f);
+                alpha = 1f - (Globals.State.PlanetDieTime / Constants.PlanetDeathTime);
                 alpha = MathHelper.Clamp(alpha, 0f, 1f);
             }
 
@@ -3401,7 +3400,7 @@ namespace Guardian
                 float alpha = 1f;
                 if (Globals.State.DeathSequenceOver)
                 {
-                    alpha = 1f - (Globals.State.PlanetDieTime / 2f);
+                    alpha = 1f - (Globals.State.PlanetDieTime / Constants.PlanetDeathTime);
                     alpha = MathHelper.Clamp(alpha, 0f, 1f);
                 }
 
