@@ -72,7 +72,7 @@ namespace Guardian
             MenuItemSprite item = new MenuItemSprite();
             item.Initialize(Position + itemPosition, text, color, targetState, helpText);
             menuItems.Add(item);
-            itemPosition.Y += 60;
+            itemPosition.Y += Constants.MenuItemSeparation;
 
             return item;
         }
@@ -97,7 +97,7 @@ namespace Guardian
             item.Initialize(Position + itemPosition,
                 text, Color.White, menuSelect);
             menuItems.Add(item);
-            itemPosition.Y += 60;
+            itemPosition.Y += Constants.MenuItemSeparation;
 
             return item;
         }
@@ -223,7 +223,7 @@ namespace Guardian
                 // add extra vertical padding, so mouse coordinates are easier to gauge
                 // The actual item rectangle (Bounds) is this height + pos.Y
                 //
-                pos.Y += 60.0f;
+                pos.Y += Constants.MenuItemSeparation;
             }
             if ( ShowBack )
             {

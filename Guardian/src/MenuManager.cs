@@ -58,10 +58,10 @@ namespace Guardian
             Rectangle menuBounds = Constants.MenuBounds;
             if (activeMenu != null)
             {
-                menuBounds.Height =  60 * activeMenu.MenuItemCount + 10;
+                menuBounds.Height =  Constants.MenuItemSeparation * activeMenu.MenuItemCount + 10;
                 if (activeMenu.ShowBack)
                 {
-                    menuBounds.Height += 60;
+                    menuBounds.Height += Constants.MenuItemSeparation;
                 }
                 menuBounds.Y = (int)(Constants.ScreenSize.Y / 2 - menuBounds.Height / 2);
             }

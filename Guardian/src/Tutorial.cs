@@ -239,7 +239,7 @@ namespace Guardian
 				case TutorialGameState.Shields:
 					{
 						ResetStep();
-						Globals.State.ShieldChargeRate = 0.0025f;
+						Globals.State.ShieldChargeRate = Constants.BasicShieldChargeRate;
 						Globals.State.ShieldChargeMax = 1.0f;
 						Globals.State.ShieldCharge = Globals.State.ShieldChargeMax;
 						Globals.Planet.ShieldsPowerUp();
@@ -457,7 +457,7 @@ namespace Guardian
 						Globals.TutorialState.AllowTargetMove = false;
 						Globals.Satellite.Launch();
 						Globals.Planet.Reset();
-						Globals.State.ShieldChargeRate = 0.0025f;
+						Globals.State.ShieldChargeRate = Constants.BasicShieldChargeRate;
 						Globals.State.ShieldChargeMax = 1.0f;
 						Globals.State.ShieldCharge = Globals.State.ShieldChargeMax;
 						Globals.Planet.ShieldsPowerUp();
@@ -769,7 +769,7 @@ namespace Guardian
 					if (!s.Free && s.DieTime < 0)
 					{
 						float mag = (Globals.ControllingPlayer.Target.Position - s.Position).Length();
-						if (mag < 18f * s.Scale * 3)
+						if (mag < Constants.AsteroidCollisionRadius * s.Scale * 3)
 						{
 							s.Life = 0;
 							s.DieTime = 0;

@@ -287,9 +287,9 @@ namespace Guardian
             }
 
             stringCache.Remove("tutorial");
-            WrapString("tutorial", message, 900);          
+            WrapString("tutorial", message, Constants.TutorialMessageWidth);          
             Vector2 size = arial16.MeasureString(stringCache["tutorial"]);
-            Vector2 position = new Vector2(Constants.ScreenCenter.X - 450, 587);
+            Vector2 position = new Vector2(Constants.ScreenCenter.X - 450, Constants.TutorialMessageY);
             position.Y -= size.Y;
             tutorialVisible = true;
             tutorialPosition = position;
@@ -1562,7 +1562,6 @@ namespace Guardian
             rect = Globals.TitleSafeArea;
             rect.Inflate(-300, 0);
             rect.X += 10;
-            rect.Y = rect.Y;
 
             DrawString(arial20, "Buy Now", new Vector2(rect.Left + 54, rect.Bottom - 45));
             fSprites.DrawString(controllerFont, "\'", new Vector2(rect.Left, rect.Bottom - 80), new Color(1f, 1f, 1f, windowAlpha), 0f, Vector2.Zero, 0.6f, SpriteEffects.None, 0f);
@@ -1901,13 +1900,13 @@ namespace Guardian
             float scale = 1;            
             Vector2 targetPosition = new Vector2(topLeft.X, topLeft.Y);
 
-            float position1 = 1;
+            float hudPosition = 1;
             if (Globals.GameOwner != null)
             {
-                position1 = Globals.GameOwner.Preferences.HudPosition;
+                hudPosition = Globals.GameOwner.Preferences.HudPosition;
             }
 
-            targetPosition *= position1;
+            targetPosition *= hudPosition;
             targetPosition.X = (int)targetPosition.X;
             targetPosition.Y = (int)targetPosition.Y;
             SpriteDefinition hudTopLeft = Globals.SpriteSheet[@"PlayerHudTopLeft"];
@@ -2002,28 +2001,28 @@ namespace Guardian
             SpriteDefinition powerupType;
 
             float scale = 1;
-            Vector2 size2 = new Vector2(bottomRight.X - maxHudWidth, topLeft.Y);
-            Vector2 point = new Vector2(Constants.ScreenSize.X - 248, 0);
-            position = size2 - point;
+            Vector2 targetPosition = new Vector2(bottomRight.X - maxHudWidth, topLeft.Y);
+            Vector2 point = new Vector2(Constants.ScreenSize.X - maxHudWidth, 0);
+            position = targetPosition - point;
             position *= Globals.GameOwner.Preferences.HudPosition;
-            size2 = position + point;
-            size2.X = (int)size2.X;
-            size2.Y = (int)size2.Y;
-            size2.X = size2.X - 8;
-            SpriteDefinition hudTopLeft = Globals.SpriteSheet[@"PlayerHudTopRight"];
-            fSprites.Draw(Globals.SpriteSheet.Texture, size2, hudTopLeft.Bounds, new Color(1f, 1f, 1f, player.PlayerHudAlpha));
+            targetPosition = position + point;
+            targetPosition.X = (int)targetPosition.X;
+            targetPosition.Y = (int)targetPosition.Y;
+            targetPosition.X = targetPosition.X - 8;
+            SpriteDefinition hudTopRight = Globals.SpriteSheet[@"PlayerHudTopRight"];
+            fSprites.Draw(Globals.SpriteSheet.Texture, targetPosition, hudTopRight.Bounds, new Color(1f, 1f, 1f, player.PlayerHudAlpha));
 
-            size2.X = size2.X + 248;
+            targetPosition.X = targetPosition.X + maxHudWidth;
             SetCurrentFont(arial14);
             
             string playerName = player.PlayerNameValue.Value;
             size = arial14.MeasureString(playerName);
             float fontScale = GetFontScale(arial14, playerName, 210);            
-            position = new Vector2((size2.X - 10) - (size.X * fontScale), size2.Y + 26 - ((size.Y * fontScale) / 2));
+            position = new Vector2((targetPosition.X - 10) - (size.X * fontScale), targetPosition.Y + 26 - ((size.Y * fontScale) / 2));
             DrawString(arial14, playerName, position, fontScale);
             
             offset = new Vector2(-18, 66);
-            position = new Vector2(size2.X + offset.X, size2.Y + offset.Y);
+            position = new Vector2(targetPosition.X + offset.X, targetPosition.Y + offset.Y);
             Rectangle hudArea = new Rectangle((int)position.X, (int)position.Y, 32, 32);
 
             if (player.InventoryManager.ActivePrimary != null)
@@ -2076,7 +2075,7 @@ namespace Guardian
             }
             
             offset = new Vector2(-18, 66);
-            position = new Vector2(size2.X + offset.X, size2.Y + offset.Y + 40);
+            position = new Vector2(targetPosition.X + offset.X, targetPosition.Y + offset.Y + 40);
             hudArea = new Rectangle((int)position.X, (int)position.Y, 32, 32);
             if (player.InventoryManager.ActiveSecondary != null)
             {
@@ -2105,26 +2104,26 @@ namespace Guardian
 
             Vector2 hudOffset = new Vector2(27, 62);
             float scale = 1;
-            Vector2 size2 = new Vector2(topLeft.X, bottomRight.Y - maxHudHeight);
-            Vector2 point = new Vector2(0, Constants.ScreenSize.Y - 120);
-            position = size2 - point;
+            Vector2 targetPosition = new Vector2(topLeft.X, bottomRight.Y - maxHudHeight);
+            Vector2 point = new Vector2(0, Constants.ScreenSize.Y - maxHudHeight);
+            position = targetPosition - point;
             position *= Globals.GameOwner.Preferences.HudPosition;
-            size2 = position + point;
-            size2.X = (int)size2.X;
-            size2.Y = (int)size2.Y;
-            size2.Y = size2.Y - 8;
-            SpriteDefinition hudTopLeft = Globals.SpriteSheet[@"PlayerHudBottomLeft"];
-            fSprites.Draw(Globals.SpriteSheet.Texture, size2, hudTopLeft.Bounds, new Color(1f, 1f, 1f, player.PlayerHudAlpha));
+            targetPosition = position + point;
+            targetPosition.X = (int)targetPosition.X;
+            targetPosition.Y = (int)targetPosition.Y;
+            targetPosition.Y = targetPosition.Y - 8;
+            SpriteDefinition hudBottomLeft = Globals.SpriteSheet[@"PlayerHudBottomLeft"];
+            fSprites.Draw(Globals.SpriteSheet.Texture, targetPosition, hudBottomLeft.Bounds, new Color(1f, 1f, 1f, player.PlayerHudAlpha));
 
             SetCurrentFont(arial14);
 
             string playerName = player.PlayerNameValue.Value;
             size = arial14.MeasureString(playerName);
             float fontScale = GetFontScale(arial14, playerName, 210);
-            position = new Vector2(size2.X + 20, size2.Y + hudOffset.Y + 40 - ((size.Y * fontScale) / 2));
+            position = new Vector2(targetPosition.X + 20, targetPosition.Y + hudOffset.Y + 40 - ((size.Y * fontScale) / 2));
             DrawString(arial14, playerName, position, fontScale);
             
-            position = new Vector2(size2.X + hudOffset.X, size2.Y + hudOffset.Y);
+            position = new Vector2(targetPosition.X + hudOffset.X, targetPosition.Y + hudOffset.Y);
             Rectangle hudArea = new Rectangle((int)position.X, (int)position.Y, 32, 32);
 
             if (player.InventoryManager.ActivePrimary != null)
@@ -2176,7 +2175,7 @@ namespace Guardian
                 WriteAt(position, player.PrimaryQuantityValue.Value);
             }
             
-            position = new Vector2(size2.X + hudOffset.X, size2.Y + 22);
+            position = new Vector2(targetPosition.X + hudOffset.X, targetPosition.Y + 22);
             hudArea = new Rectangle((int)position.X, (int)position.Y, 32, 32);
             if (player.InventoryManager.ActiveSecondary != null)
             {
@@ -2204,29 +2203,29 @@ namespace Guardian
             SpriteDefinition powerupType;
             
             float scale = 1;
-            Vector2 size2 = new Vector2(bottomRight.X - maxHudWidth, bottomRight.Y - maxHudHeight);
-            Vector2 point = new Vector2(Constants.ScreenSize.X - 248, Constants.ScreenSize.Y - 120);
-            position = size2 - point;
+            Vector2 targetPosition = new Vector2(bottomRight.X - maxHudWidth, bottomRight.Y - maxHudHeight);
+            Vector2 point = new Vector2(Constants.ScreenSize.X - maxHudWidth, Constants.ScreenSize.Y - maxHudHeight);
+            position = targetPosition - point;
             position *= Globals.GameOwner.Preferences.HudPosition;
-            size2 = position + point;
-            size2.X = (int)size2.X;
-            size2.Y = (int)size2.Y;
-            size2.X = size2.X - 8;
-            size2.Y = size2.Y - 8;
-            SpriteDefinition hudTopLeft = Globals.SpriteSheet[@"PlayerHudBottomRight"];
-            fSprites.Draw(Globals.SpriteSheet.Texture, size2, hudTopLeft.Bounds, new Color(1f, 1f, 1f, player.PlayerHudAlpha));
+            targetPosition = position + point;
+            targetPosition.X = (int)targetPosition.X;
+            targetPosition.Y = (int)targetPosition.Y;
+            targetPosition.X = targetPosition.X - 8;
+            targetPosition.Y = targetPosition.Y - 8;
+            SpriteDefinition hudBottomRight = Globals.SpriteSheet[@"PlayerHudBottomRight"];
+            fSprites.Draw(Globals.SpriteSheet.Texture, targetPosition, hudBottomRight.Bounds, new Color(1f, 1f, 1f, player.PlayerHudAlpha));
 
-            size2.X = size2.X + 248;
+            targetPosition.X = targetPosition.X + maxHudWidth;
             Vector2 hudOffset = new Vector2(-18, 62);
             SetCurrentFont(arial14);
             
             string playerName = player.PlayerNameValue.Value;
             size = arial14.MeasureString(playerName);
             float fontScale = GetFontScale(arial14, playerName, 210);
-            position = new Vector2((size2.X - 10) - (size.X * fontScale), size2.Y + hudOffset.Y + 40 - ((size.Y * fontScale) / 2));
+            position = new Vector2((targetPosition.X - 10) - (size.X * fontScale), targetPosition.Y + hudOffset.Y + 40 - ((size.Y * fontScale) / 2));
             DrawString(arial14, playerName, position, fontScale);
             
-            position = new Vector2(size2.X + hudOffset.X, size2.Y + hudOffset.Y);
+            position = new Vector2(targetPosition.X + hudOffset.X, targetPosition.Y + hudOffset.Y);
             Rectangle hudArea = new Rectangle((int)position.X, (int)position.Y, 32, 32);
 
             if (player.InventoryManager.ActivePrimary != null)
@@ -2278,7 +2277,7 @@ namespace Guardian
                 WriteAt(position, player.PrimaryQuantityValue.Value);
             }
             
-            position = new Vector2(size2.X + hudOffset.X, size2.Y + 22);
+            position = new Vector2(targetPosition.X + hudOffset.X, targetPosition.Y + 22);
             hudArea = new Rectangle((int)position.X, (int)position.Y, 32, 32);
             if (player.InventoryManager.ActiveSecondary != null)
             {
@@ -2304,8 +2303,8 @@ namespace Guardian
         {
             SpriteDefinition hudTopMiddle = Globals.SpriteSheet[@"ScoreHud"];
             Vector2 position = new Vector2(Constants.ScreenCenter.X - (hudTopMiddle.Bounds.Width / 2), topLeft.Y);
-            Vector2 size2 = new Vector2(Constants.ScreenCenter.X - (hudTopMiddle.Bounds.Width / 2), 0);
-            position = position - size2;
+            Vector2 targetPosition = new Vector2(Constants.ScreenCenter.X - (hudTopMiddle.Bounds.Width / 2), 0);
+            position = position - targetPosition;
             float scale;
             if (Globals.GameOwner == null)
             {
@@ -2316,13 +2315,13 @@ namespace Guardian
                 scale = Globals.GameOwner.Preferences.HudPosition;
             }
             position *= scale;
-            size2 = position + size2;
-            size2.X = (int)size2.X;
-            size2.Y = (int)size2.Y;
-            fSprites.Draw(Globals.SpriteSheet.Texture, size2, hudTopMiddle.Bounds, new Color(1f, 1f, 1f, .4f));
+            targetPosition = position + targetPosition;
+            targetPosition.X = (int)targetPosition.X;
+            targetPosition.Y = (int)targetPosition.Y;
+            fSprites.Draw(Globals.SpriteSheet.Texture, targetPosition, hudTopMiddle.Bounds, new Color(1f, 1f, 1f, .4f));
 
             Vector2 valueSize = arial20.MeasureString(scoreWaveValue.StringValue);
-            Vector2 point = new Vector2(Constants.ScreenCenter.X - (valueSize.X / 2), size2.Y + 3);
+            Vector2 point = new Vector2(Constants.ScreenCenter.X - (valueSize.X / 2), targetPosition.Y + 3);
             SetCurrentFont(arial20);
             WriteAt(point, scoreWaveValue.StringValue);
         }   
