@@ -52,15 +52,15 @@ namespace Guardian
 
         public override void Initialize()
         {
-            explosions = new List<ExplosionSprite>(150);
-            scheduledExplosions = new List<ScheduledExplosionData>(50);
+            explosions = new List<ExplosionSprite>(Constants.MaxExplosions);
+            scheduledExplosions = new List<ScheduledExplosionData>(Constants.MaxScheduledExplosions);
 
-            for (int i = 0; i < 150; i++)
+            for (int i = 0; i < Constants.MaxExplosions; i++)
             {
                 explosions.Add(new ExplosionSprite());
             }
 
-            for (int i = 0; i < 50; i++)
+            for (int i = 0; i < Constants.MaxScheduledExplosions; i++)
             {
                 ScheduledExplosionData scheduled = new ScheduledExplosionData();
                 scheduled.Free = true;

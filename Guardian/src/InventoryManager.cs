@@ -210,10 +210,10 @@ namespace Guardian
             switch (powerupType)
             {
                 case PowerupType.LaserCanon:
-                    speed = 175;
+                    speed = Constants.LaserCanonProjectileSpeed;
                     break;
                 case PowerupType.PlasmaCanon:
-                    speed = 275;
+                    speed = Constants.PlasmaCanonProjectileSpeed;
                     break;
                 default:
                     speed = 1.0f;
@@ -230,10 +230,10 @@ namespace Guardian
             switch (powerupType)
             {
                 case PowerupType.LaserCanon:
-                    damageMultiplier = 1.0f;
+                    damageMultiplier = Constants.LaserCanonDamage;
                     break;
                 case PowerupType.PlasmaCanon:
-                    damageMultiplier = 3.0f;
+                    damageMultiplier = Constants.PlasmaCanonDamage;
                     break;
                 default:
                     damageMultiplier = 1.0f;

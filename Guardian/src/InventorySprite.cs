@@ -74,28 +74,28 @@ namespace Guardian
 		{
 			if (this.PowerupType == PowerupType.LaserCanon)
 			{
-				player.WeaponChargeRequirement = 0.125f;
-				player.WeaponFireInterval = 0.15f;
-				player.WeaponProjectileSpeed = 175f;
-				player.WeaponDamage = 1;
+				player.WeaponChargeRequirement = Constants.LaserCanonChargeRequirement;
+				player.WeaponFireInterval = Constants.LaserCanonFireInterval;
+				player.WeaponProjectileSpeed = Constants.LaserCanonProjectileSpeed;
+				player.WeaponDamage = Constants.LaserCanonDamage;
 				
 				return;
 			}
 			
 			if (this.PowerupType == PowerupType.PlasmaCanon)
 			{
-				player.WeaponChargeRequirement = 0.2f;
-				player.WeaponFireInterval = 0.24f;
-				player.WeaponProjectileSpeed = 275f;
-				player.WeaponDamage = 3;
+				player.WeaponChargeRequirement = Constants.PlasmaCanonChargeRequirement;
+				player.WeaponFireInterval = Constants.PlasmaCanonFireInterval;
+				player.WeaponProjectileSpeed = Constants.PlasmaCanonProjectileSpeed;
+				player.WeaponDamage = Constants.PlasmaCanonDamage;
 				
 				return;
 			}
 			
 			if (this.PowerupType == PowerupType.RailGun)
 			{
-				player.WeaponChargeRequirement = 2f/3f;
-				player.WeaponFireInterval = 2.5f;
+				player.WeaponChargeRequirement = Constants.RailGunChargeRequirement;
+				player.WeaponFireInterval = Constants.RailGunFireInterval;
 				player.WeaponProjectileSpeed = 500f;
 				player.WeaponDamage = 10;
 				
@@ -112,10 +112,10 @@ namespace Guardian
 		
 		public void Draw(SpriteBatch spriteBatch, Vector2 position)
 		{
-			Rectangle textRectangle = new Rectangle((int)position.X - 16, (int)position.Y - 16, 32, 32);
+			Rectangle iconRectangle = new Rectangle((int)position.X - 16, (int)position.Y - 16, 32, 32);
 			
 			// shadow
-			Rectangle shadowRect = textRectangle;
+			Rectangle shadowRect = iconRectangle;
 			shadowRect.Offset(2, 2);
 			
 			SpriteDefinition def = Tools.GetPowerupTypeTexture(this.PowerupType);
@@ -125,7 +125,7 @@ namespace Guardian
 				Vector2 center = new Vector2(def.Bounds.Width / 2, def.Bounds.Height / 2);
 				
 				spriteBatch.Draw(Globals.WhiteDotTexture, shadowRect, null, Color.Black, 0.0f, new Vector2(0.5f, 0.5f), SpriteEffects.None, 0.0f);
-				spriteBatch.Draw(Globals.SpriteSheet.Texture, textRectangle, def.Bounds, color, this.Rotation, center, SpriteEffects.None, 0.0f);
+				spriteBatch.Draw(Globals.SpriteSheet.Texture, iconRectangle, def.Bounds, color, this.Rotation, center, SpriteEffects.None, 0.0f);
 			}
 			else
 			{
@@ -134,21 +134,21 @@ namespace Guardian
 				Vector2 center = new Vector2(0.5f, 0.5f);
 				
 				spriteBatch.Draw(Globals.WhiteDotTexture, shadowRect, null, Color.Black, 0.0f, center, SpriteEffects.None, 0.0f);
-				spriteBatch.Draw(Globals.WhiteDotTexture, textRectangle, null, color, this.Rotation, center, SpriteEffects.None, 0.0f);
+				spriteBatch.Draw(Globals.WhiteDotTexture, iconRectangle, null, color, this.Rotation, center, SpriteEffects.None, 0.0f);
 			}
 			
 			if (this.PowerupType == PowerupType.LaserCanon)
 			{
 				Vector2 stringSize = Globals.Arial14.MeasureString("8");
 				
-				Vector2 center2 = new Vector2(stringSize.X / 2f, stringSize.Y / 2f);
-				Vector2 dest2 = new Vector2(textRectangle.Left + 32, textRectangle.Y);
-				spriteBatch.DrawString(Globals.Arial14, "8", dest2 + Constants.TextShadowOffset, Color.Black, MathHelper.ToRadians(90), center2, 1f, SpriteEffects.None, 0f);
-				spriteBatch.DrawString(Globals.Arial14, "8", dest2, Color.Green, MathHelper.ToRadians(90), center2, 1f, SpriteEffects.None, 0f);
+				Vector2 textOrigin = new Vector2(stringSize.X / 2f, stringSize.Y / 2f);
+				Vector2 textPosition = new Vector2(iconRectangle.Left + 32, iconRectangle.Y);
+				spriteBatch.DrawString(Globals.Arial14, "8", textPosition + Constants.TextShadowOffset, Color.Black, MathHelper.ToRadians(90), textOrigin, 1f, SpriteEffects.None, 0f);
+				spriteBatch.DrawString(Globals.Arial14, "8", textPosition, Color.Green, MathHelper.ToRadians(90), textOrigin, 1f, SpriteEffects.None, 0f);
 			}
 			else
 			{
-				Vector2 quantityPosition = new Vector2(textRectangle.Left + 24, textRectangle.Y - 18);
+				Vector2 quantityPosition = new Vector2(iconRectangle.Left + 24, iconRectangle.Y - 18);
 				spriteBatch.DrawString(Globals.Arial16, this.quantityValue.StringValue, quantityPosition + new Vector2(2f, 2f), Color.Black);
 				spriteBatch.DrawString(Globals.Arial16, this.quantityValue.StringValue, quantityPosition, Color.Green);
 		

@@ -25,7 +25,7 @@ namespace Guardian
             Velocity.Y = 15;
 
             Age = 0;
-            MaxAge = 4;
+            MaxAge = Constants.MaxScoreSpriteAge;
 
             Free = false;
         }

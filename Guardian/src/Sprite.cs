@@ -285,7 +285,7 @@ namespace Guardian
                 {
                     Vector2 force = Constants.ScreenCenter - Position;
                     force.Normalize();
-                    force *= 9.18f;
+                    force *= Constants.GravitationalAcceleration;
                     Velocity += force * Globals.ElapsedTime;
                 }
 

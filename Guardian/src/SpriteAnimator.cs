@@ -147,17 +147,17 @@ namespace Guardian
                 Elapsed = AnimationTime;
             }
 
-            float elapsed = (float)Elapsed / AnimationTime;
+            float relativeElapsed = Elapsed / AnimationTime;
 
-            Value = StartValue + (EndValue - StartValue) * elapsed;
+            Value = StartValue + (EndValue - StartValue) * relativeElapsed;
 
-            if (AnimationDirection > 0 && elapsed >= 1)
+            if (AnimationDirection > 0 && relativeElapsed >= 1)
             {
                 Running = Loop;
 
                 AnimationDirection = -AnimationDirection;
             }
-            else if (AnimationDirection < 0 && elapsed <= 0)
+            else if (AnimationDirection < 0 && relativeElapsed <= 0)
             {
                 Running = Loop;
 

@@ -346,7 +346,7 @@ namespace Guardian
             
             if (DieTime >= 0)
             {
-                alpha = 1.0f - (float)Math.Min(DieTime / DeathTime, 1.0f);
+                alpha = 1.0f - Math.Min(DieTime / DeathTime, 1.0f);
             }
 
             SpriteDefinition powerupTexture = Tools.GetPowerupTypeTexture(PowerupType);
@@ -521,7 +521,7 @@ namespace Guardian
             Position.Y -= 0.01f; // Fixes a bug that puts round off errors into the table.
 
             // Further alignment
-            Velocity = velocity * 60.0f;
+            Velocity = velocity * Constants.MissileLaunchSpeed;
 
             Rotation = (float)Math.Atan(velocity.Y / velocity.X);
 
@@ -563,7 +563,7 @@ namespace Guardian
             }
         }
 
-        private void ChaseTarget5()
+        private void ChaseTarget()
         {
             if (Target == null)
             {
@@ -627,16 +627,16 @@ namespace Guardian
             // Align the final acceleration
             acceleration = new Vector2((float)Math.Cos(Rotation), (float)Math.Sin(Rotation));
             acceleration.Normalize();
-            acceleration *= 250.0f;
+            acceleration *= Constants.MissileAcceleration;
 
             // Accelerate the missile
             Velocity += acceleration * Globals.ElapsedTime;
 
             // Keep velocity at a certain speed
-            if (Velocity.Length() > 250)
+            if (Velocity.Length() > Constants.MissileMaxSpeed)
             {
                 Velocity.Normalize();
-                Velocity *= 250.0f;
+                Velocity *= Constants.MissileMaxSpeed;
             }
         }
 
@@ -707,7 +707,7 @@ namespace Guardian
                     StopRocketLaunchSound();
                 }
 
-                if (fuelTime >= 6)
+                if (fuelTime >= Constants.MissileFuelTime)
                 {
                     // Kill the engines
                     outOfFuel = true;
@@ -719,7 +719,7 @@ namespace Guardian
                     // Chase Target
                     if (HasTarget && enginesOn)
                     {
-                        ChaseTarget5();
+                        ChaseTarget();
                     }
                 }
             }

@@ -37,22 +37,22 @@ namespace Guardian
 
         public void Up()
         {
-            Acceleration.Y = -5500.0f;
+            Acceleration.Y = -Constants.TargetAcceleration;
         }
 
         public void Down()
         {
-            Acceleration.Y = 5500.0f;
+            Acceleration.Y = Constants.TargetAcceleration;
         }
 
         public void Left()
         {
-            Acceleration.X = -5500.0f;
+            Acceleration.X = -Constants.TargetAcceleration;
         }
 
         public void Right()
         {
-            Acceleration.X = 5500.0f;
+            Acceleration.X = Constants.TargetAcceleration;
         }
 
         public override void Update(GameTime gameTime)
@@ -68,10 +68,10 @@ namespace Guardian
                 Velocity = Vector2.Zero;
             }
 
-            if (Velocity.Length() > 4500.0f)
+            if (Velocity.Length() > Constants.TargetSpeed)
             {
                 Velocity.Normalize();
-                Velocity *= 4500.0f;
+                Velocity *= Constants.TargetSpeed;
             }
 
             Position += Velocity * Globals.ElapsedTime;

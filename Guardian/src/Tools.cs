@@ -319,7 +319,7 @@ namespace Guardian
 
             // Initial setup for rotation amount.
             float rotation = (float)(Globals.RandomNumber.NextDouble() * MathHelper.ToRadians(25.0f) * direction);
-            Vector2 position2;
+            Vector2 fromPlanet;
             do
             {
                 // Invert our direction.
@@ -328,9 +328,9 @@ namespace Guardian
                 // Randomly rotate a wide amount.
                 position = Vector2.Transform(position, Matrix.CreateRotationZ(rotation));
                 rotation += MathHelper.ToRadians(25.0f) * direction;
-                position2 = lastWaypoint + position - Constants.PlanetPosition;
+                fromPlanet = lastWaypoint + position - Constants.PlanetPosition;
             }
-            while (position2.Length() < 250f);
+            while (fromPlanet.Length() < 250f);
             return lastWaypoint + position;
         }
 
@@ -497,10 +497,10 @@ namespace Guardian
             relation = MathHelper.Clamp(relation, 0f, 1f);
 
             Vector2 intersectionVector = p1 + relation * distance;
-            Vector2 difference2 = circlePosition - intersectionVector;
+            Vector2 closestDifference = circlePosition - intersectionVector;
 
             // Is that a hit?!
-            float length = difference2.LengthSquared();
+            float length = closestDifference.LengthSquared();
             return length <= radius * radius;
         }
 
@@ -628,9 +628,9 @@ namespace Guardian
                 }
                 catch (Exception e)
                 {
-                    using (var temp = new ExceptionGame(e))
+                    using (var exceptionGame = new ExceptionGame(e))
                     {
-                        temp.Run();
+                        exceptionGame.Run();
                     }
                 }
             }
@@ -829,13 +829,13 @@ namespace Guardian
             switch (powerupType)
             {
                 case PowerupType.LaserCanon:
-                    interval = 0.15f;
+                    interval = Constants.LaserCanonFireInterval;
                     break;
                 case PowerupType.PlasmaCanon:
-                    interval = 0.24f;
+                    interval = Constants.PlasmaCanonFireInterval;
                     break;
                 case PowerupType.RailGun:
-                    interval = 2.5f;
+                    interval = Constants.RailGunFireInterval;
                     break;
             }
 
