@@ -36,7 +36,7 @@ namespace Guardian
         {
             // Loads sixteen asteroid images; an asteroid's TextureIndex picks among them when it
             // is drawn.
-            for (int i = 1; i <= 16; i++)
+            for (int i = 1; i <= Constants.AsteroidTextureCount; i++)
                 AsteroidTextures.Add(Globals.SpriteSheet["AsteroidSprite" + i.ToString()]);
 
             cometTexture = Globals.SpriteSheet["CometParticle3"];
@@ -58,7 +58,7 @@ namespace Guardian
                 {
                     // Keeps each active sprite's direction but sets its speed to 120.
                     sprite.Velocity.Normalize();
-                    sprite.Velocity *= 120.0f;
+                    sprite.Velocity *= Constants.GameOverAsteroidSpeed;
                 }
             }
         }
@@ -94,9 +94,9 @@ namespace Guardian
 
         public AsteroidSprite FindFreeAsteroid()
         {
-            foreach (var seg in sprites)
-                if (seg.Free && seg is AsteroidSprite)
-                    return (AsteroidSprite)seg;
+            foreach (var sprite in sprites)
+                if (sprite.Free && sprite is AsteroidSprite)
+                    return (AsteroidSprite)sprite;
             return null;
         }
 
@@ -132,32 +132,32 @@ namespace Guardian
 
             // The first free sprite of the chosen kind is reinitialised; free sprites of the other
             // kind are passed over.
-            foreach (Sprite seg in sprites)
-                if (seg.Free)
+            foreach (Sprite sprite in sprites)
+                if (sprite.Free)
                 {
-                    if (comet && (seg is CometSprite))
+                    if (comet && (sprite is CometSprite))
                     {
-                        seg.Initialize();
+                        sprite.Initialize();
                         return;
                     }
-                    else if (!comet && (seg is AsteroidSprite))
+                    else if (!comet && (sprite is AsteroidSprite))
                     {
-                        seg.Initialize();
+                        sprite.Initialize();
                         return;
                     }
                 }
 
             if (comet)
             {
-                var segment = new CometSprite();
-                segment.Initialize();
-                sprites.Add(segment);
+                var sprite = new CometSprite();
+                sprite.Initialize();
+                sprites.Add(sprite);
             }
             else
             {
-                var segment = new AsteroidSprite();
-                segment.Initialize();
-                sprites.Add(segment);
+                var sprite = new AsteroidSprite();
+                sprite.Initialize();
+                sprites.Add(sprite);
             }
         }
 
@@ -173,11 +173,11 @@ namespace Guardian
             // Counts only sprites still active after their own update, so one that frees itself
             // this frame is left out.
             AsteroidCount = 0;
-            foreach (Sprite seg in sprites)
-                if (!seg.Free)
+            foreach (Sprite sprite in sprites)
+                if (!sprite.Free)
                 {
-                    seg.Update(gameTime);
-                    if (!seg.Free)
+                    sprite.Update(gameTime);
+                    if (!sprite.Free)
                         AsteroidCount++;
                 }
 
@@ -187,15 +187,15 @@ namespace Guardian
         public override void Draw(GameTime gameTime)
         {
             ExternalSpriteBatch.Begin();
-            foreach (Sprite seg in sprites)
-                if (!seg.Free && seg is AsteroidSprite)
-                    seg.Draw(ExternalSpriteBatch, AsteroidTextures[((AsteroidSprite)seg).TextureIndex]);
+            foreach (Sprite sprite in sprites)
+                if (!sprite.Free && sprite is AsteroidSprite)
+                    sprite.Draw(ExternalSpriteBatch, AsteroidTextures[((AsteroidSprite)sprite).TextureIndex]);
             ExternalSpriteBatch.End();
 
             ExternalSpriteBatch.Begin(SpriteBlendMode.Additive);
-            foreach (Sprite seg in sprites)
-                if (!seg.Free && seg is CometSprite)
-                    ((CometSprite)seg).Draw(ExternalSpriteBatch, cometTexture);
+            foreach (Sprite sprite in sprites)
+                if (!sprite.Free && sprite is CometSprite)
+                    ((CometSprite)sprite).Draw(ExternalSpriteBatch, cometTexture);
             ExternalSpriteBatch.End();
 
             base.Draw(gameTime);

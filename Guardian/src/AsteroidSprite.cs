@@ -14,12 +14,12 @@ namespace Guardian
 
         public AsteroidSprite()
         {
-            TextureIndex = Globals.RandomNumber.Next(0, 16);
+            TextureIndex = Globals.RandomNumber.Next(0, Constants.AsteroidTextureCount);
         }
 
         public AsteroidSprite(SpriteSaveData saveData) : base(saveData)
         {
-            TextureIndex = Globals.RandomNumber.Next(0, 16);
+            TextureIndex = Globals.RandomNumber.Next(0, Constants.AsteroidTextureCount);
         }
 
         public void Initialize(Vector2 position)
@@ -42,7 +42,7 @@ namespace Guardian
 
             if (Globals.State.GameOver)
             {
-                Velocity *= 120f;
+                Velocity *= Constants.GameOverAsteroidSpeed;
             }
             else
             {
@@ -81,29 +81,29 @@ namespace Guardian
                 Velocity = new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle));
 
                 Velocity.Normalize();
-                Velocity *= 35f;
+                Velocity *= Constants.BonusAsteroidSpeed;
 
                 Gravity = true;
             }
 
             Rotation = MathHelper.ToRadians(Globals.RandomNumber.Next(0, 360));
             RotationRate = MathHelper.ToRadians(Globals.RandomNumber.Next(-30, 30));
-            TextureIndex = Globals.RandomNumber.Next(0, 16);
+            TextureIndex = Globals.RandomNumber.Next(0, Constants.AsteroidTextureCount);
 
             if (position == Vector2.Zero &&
                 Globals.RandomNumber.Next(0, 100) >= 100f - Constants.LargeAsteroidChance)
             {
                 Life = 3;
-                Scale = 1.3f;
+                Scale = Constants.AsteroidLargeScale;
                 Velocity *= 1.25f;
             }
             else
             {
-                Life = 1;
-                Scale = 0.8f;
+                Life = Constants.AsteroidLife;
+                Scale = Constants.AsteroidSmallScale;
             }
 
-            DeathTime = 1.1f;
+            DeathTime = Constants.AsteroidDeathTime;
 
             if (Gravity == false)
             {

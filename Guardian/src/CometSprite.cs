@@ -66,13 +66,13 @@ namespace Guardian
 					this.Position = new Vector2((float)Globals.RandomNumber.Next(0, (int)Constants.ScreenSize.X), 0);
 					break;
 				case ScreenSide.Bottom:
-					this.Position = new Vector2((float)Globals.RandomNumber.Next(0, (int)Constants.ScreenSize.X), (float)(int)Constants.ScreenSize.Y);
+					this.Position = new Vector2((float)Globals.RandomNumber.Next(0, (int)Constants.ScreenSize.X), (int)Constants.ScreenSize.Y);
 					break;
 				case ScreenSide.Left:
 					this.Position = new Vector2(0, (float)Globals.RandomNumber.Next(0, (int)Constants.ScreenSize.Y));
 					break;
 				case ScreenSide.Right:
-					this.Position = new Vector2((float)(int)Constants.ScreenSize.X, (float)Globals.RandomNumber.Next(0, (int)Constants.ScreenSize.Y));
+					this.Position = new Vector2((int)Constants.ScreenSize.X, (float)Globals.RandomNumber.Next(0, (int)Constants.ScreenSize.Y));
 					break;
 			}
 			
@@ -88,9 +88,9 @@ namespace Guardian
 			radians = MathHelper.ToRadians(degrees);
 			this.Velocity = new Vector2((float)Math.Cos(radians), (float)Math.Sin(radians));
 			this.Velocity.Normalize();
-			this.Velocity *= 35;
-			this.DeathTime = 2.4f;
-			this.Life = 3f;
+			this.Velocity *= Constants.CometSpeed;
+			this.DeathTime = Constants.CometDeathTime;
+			this.Life = Constants.CometLife;
 			this.Gravity = true;
 			
 			Reset();
@@ -124,7 +124,7 @@ namespace Guardian
 		
 		private void UpdateParticles(GameTime gameTime)
 		{
-			bool activeAdded = false;
+			bool particleDied = false;
 			int activeCount = 0;
 			
 			for (int currentIndex = 0; currentIndex < CometSprite.MaxParticles; currentIndex++)
@@ -136,7 +136,7 @@ namespace Guardian
 					p.Age += (Globals.ElapsedTime * 1000f);
 					if (p.Age >= p.MaxAge)
 					{
-						activeAdded = true;
+						particleDied = true;
 						p.Free = true;
 						particleList[currentIndex] = p;
 					}
@@ -154,7 +154,7 @@ namespace Guardian
 				}
 			}
 			
-			if (activeAdded && activeCount == 0)
+			if (particleDied && activeCount == 0)
 			{
 				this.Free = true;
 			}

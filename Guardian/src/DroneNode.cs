@@ -143,7 +143,7 @@ namespace Guardian
             return null;
         }
 
-        private void ChaseTarget5()
+        private void ChaseTarget()
         {
             if (Target == null)
             {
@@ -182,23 +182,23 @@ namespace Guardian
             // Slowly turn towards the calculated trajectory
             if (angleDelta > 0.1f)
             {
-                this.Rotation += 5.2359877f * Globals.ElapsedTime;
+                this.Rotation += Constants.DroneTurnRate * Globals.ElapsedTime;
             }
             else if (angleDelta < -0.1f)
             {
-                this.Rotation -= 5.2359877f * Globals.ElapsedTime;
+                this.Rotation -= Constants.DroneTurnRate * Globals.ElapsedTime;
             }
 
             this.Acceleration = new Vector2((float)Math.Cos(this.Rotation), (float)Math.Sin(this.Rotation));
             this.Acceleration.Normalize();
-            this.Acceleration *= 500.0f;
+            this.Acceleration *= Constants.DroneAcceleration;
 
             this.Velocity += this.Acceleration * Globals.ElapsedTime;
 
-            if (this.Velocity.Length() > 50.0f)
+            if (this.Velocity.Length() > Constants.DroneMaxSpeed)
             {
                 this.Velocity.Normalize();
-                this.Velocity *= 50.0f;
+                this.Velocity *= Constants.DroneMaxSpeed;
             }
         }
 
@@ -258,7 +258,7 @@ namespace Guardian
                 CheckCloseTargets();
             }
 
-            ChaseTarget5();
+            ChaseTarget();
             
             base.Update(gameTime);
 
@@ -269,7 +269,7 @@ namespace Guardian
 
                 if (childSpawnTime >= 0.25f)
                 {
-                    DroneNode newNode = SpawnChild();
+                    SpawnChild();
 
                     if (ChildID % 10 == 0)
                     {
@@ -293,7 +293,7 @@ namespace Guardian
 
         public override void Draw(SpriteBatch spriteBatch, SpriteDefinition texture)
         {
-            Rectangle position = new Rectangle((int)Position.X - 2, (int)Position.Y - 2, 4, 4);
+            Rectangle destination = new Rectangle((int)Position.X - 2, (int)Position.Y - 2, 4, 4);
 
             Color color;
 
@@ -313,7 +313,7 @@ namespace Guardian
                 color = Color.Yellow;
             }
             
-            spriteBatch.Draw(Globals.WhiteDotTexture, position, color);
+            spriteBatch.Draw(Globals.WhiteDotTexture, destination, color);
 
             if (Target != null && !Target.Free)
             {

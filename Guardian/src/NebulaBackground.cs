@@ -110,9 +110,7 @@ namespace Guardian
 
                 GraphicsDevice.Clear(ClearOptions.Target | ClearOptions.DepthBuffer, Color.Black, 0, 2);
 
-                Vector2 origin = new Vector2(this.origin.X, this.origin.Y);
-
-                perlinShader.StartEffect(origin, baseColor, (float)noiseTime);
+                perlinShader.StartEffect(this.origin, baseColor, (float)noiseTime);
                 foreach (EffectPass pass in perlinShader.PerlinEffect.CurrentTechnique.Passes)
                 {
                     pass.Begin();

@@ -107,7 +107,7 @@ namespace Guardian
 			trajectory = Vector2.Transform(trajectory, Matrix.CreateRotationZ(Globals.State.MissileLaunchAngle));
 			this.Position = Constants.ScreenCenter;
 			this.Position.Y -= 0.01f;
-			this.Velocity = trajectory * 60f;
+			this.Velocity = trajectory * Constants.MissileLaunchSpeed;
 			this.Rotation = (float)Math.Atan(trajectory.Y / trajectory.X);
 			if (trajectory.X < 0f)
 				this.Rotation += MathHelper.ToRadians(180f);
@@ -136,7 +136,7 @@ namespace Guardian
 			}
 		}
 		
-		private void ChaseTarget5()
+		private void ChaseTarget()
 		{
 			Vector2 difference;
 			float goalAngle;
@@ -158,11 +158,11 @@ namespace Guardian
 				angleDifference = Tools.WrapAngle(goalAngle - this.Rotation);
 				if (angleDifference > 0.1f)
 				{
-					this.Rotation += (2.5307274f * Globals.ElapsedTime);
+					this.Rotation += (Constants.MissileTurnRate * Globals.ElapsedTime);
 				}
 				else if (angleDifference < -0.1f)
 				{
-					this.Rotation -= (2.5307274f * Globals.ElapsedTime);
+					this.Rotation -= (Constants.MissileTurnRate * Globals.ElapsedTime);
 				}
 			}
 			#endregion
@@ -171,13 +171,13 @@ namespace Guardian
 			{
 				acceleration = new Vector2((float)Math.Cos(this.Rotation), (float)Math.Sin(this.Rotation));
 				acceleration.Normalize();
-				acceleration *= 250f;
+				acceleration *= Constants.MissileAcceleration;
 
 				this.Velocity += (acceleration * Globals.ElapsedTime);
-				if (this.Velocity.Length() > 250f)
+				if (this.Velocity.Length() > Constants.MissileMaxSpeed)
 				{
 					this.Velocity.Normalize();
-					this.Velocity *= 250f;
+					this.Velocity *= Constants.MissileMaxSpeed;
 				}
 			}
 			#endregion
@@ -222,7 +222,7 @@ namespace Guardian
 				if (fuelTime >= 4.25f)
 					StopRocketLaunchSound();
 				
-				if (fuelTime >= 6)
+				if (fuelTime >= Constants.MissileFuelTime)
 				{
 					outOfFuel = true;
 			  	enginesOn = false;
@@ -232,7 +232,7 @@ namespace Guardian
 				}
 				
 				if (this.HasTarget && enginesOn)
-					ChaseTarget5();
+					ChaseTarget();
 			}
 			
 			base.Update(gameTime);

@@ -226,9 +226,9 @@ namespace Guardian
             {
                 // Once the death timer runs, it climbs to 2 seconds and stops there, and the rest
                 // of the update (shield, base, readback) is skipped.
-                if (Globals.State.PlanetDieTime >= 2.0f)
+                if (Globals.State.PlanetDieTime >= Constants.PlanetDeathTime)
                 {
-                    Globals.State.PlanetDieTime = 2.0f;
+                    Globals.State.PlanetDieTime = Constants.PlanetDeathTime;
                     return;
                 }
                 else
@@ -299,8 +299,8 @@ namespace Guardian
             // of Position on its row gives X = 150, which becomes 0.75 × PlanetDataSize.X.
             var position = point - (this.Position - new Vector2(100));
 
-            position.X = position.X / 200.0f;
-            position.Y = position.Y / 200.0f;
+            position.X = position.X / Constants.PlanetSize;
+            position.Y = position.Y / Constants.PlanetSize;
 
             position.X *= Constants.PlanetDataSize.X;
             position.Y *= Constants.PlanetDataSize.Y;
@@ -508,8 +508,7 @@ namespace Guardian
             var value = power * 0.4f;
             var saturation = 0.9f;
             var luminance = 0.9f;
-            var result = Tools.HSVtoRGB(value, saturation, luminance);
-            return result;
+            return Tools.HSVtoRGB(value, saturation, luminance);
         }
 
         public void DrawShield(SpriteBatch spriteBatch)
@@ -615,7 +614,7 @@ namespace Guardian
             {
                 // After the death sequence, the planet fades with the death timer: alpha is 1 at 0
                 // seconds, 0.5 at 1 second and 0 at 2 seconds, clamped to the range 0 to 1.
-                var alpha = 1f - ((float)Globals.State.PlanetDieTime / 2f);
+                var alpha = 1f - (Globals.State.PlanetDieTime / Constants.PlanetDeathTime);
                 alpha = Math.Max(Math.Min(alpha, 1.0f), 0.0f);
                 var color = new Color(1, 1, 1, alpha);
                 spriteBatch.Draw(crateredPlanetTexture, planetRect, null, color, 0, Vector2.Zero, SpriteEffects.None, 0);

@@ -166,7 +166,7 @@ namespace Guardian
 
         public bool SpawnNuclearMissile(Player player, Vector2 position)
         {
-            if (NuclearMissileCount() >= 10)
+            if (NuclearMissileCount() >= Constants.MaxActiveNuclearMissiles)
             {
                 Globals.SoundManager.PlayDeniedSound();
                 return false;
@@ -204,7 +204,7 @@ namespace Guardian
 
         public bool SpawnMissile(Player player, Sprite asteroid)
         {
-            if (MissileCount() >= 20)
+            if (MissileCount() >= Constants.MaxActiveMissiles)
             {
                 Globals.SoundManager.PlayDeniedSound();
                 return false;
@@ -371,17 +371,17 @@ namespace Guardian
                 v *= 100.0f;
 
                 ProjectileSprite projectile = GetProjectileSprite();
-                projectile.Initialize(player, position, position+v, forwardSpeed, 14.0f, powerupType);
+                projectile.Initialize(player, position, position+v, forwardSpeed, Constants.SatelliteFireOffset, powerupType);
 
                 v = Vector2.Transform(new Vector2(1.0f, 0.0f), Matrix.CreateRotationZ(angle + 0.05f));
                 v *= 100.0f;
                 projectile = GetProjectileSprite();
-                projectile.Initialize(player, position, position + v, forwardSpeed, 14.0f, powerupType);
+                projectile.Initialize(player, position, position + v, forwardSpeed, Constants.SatelliteFireOffset, powerupType);
                 
                 v = Vector2.Transform(new Vector2(1.0f, 0.0f), Matrix.CreateRotationZ(angle - 0.05f));
                 v *= 100.0f;
                 projectile = GetProjectileSprite();
-                projectile.Initialize(player, position, position + v, forwardSpeed, 14.0f, powerupType);
+                projectile.Initialize(player, position, position + v, forwardSpeed, Constants.SatelliteFireOffset, powerupType);
             }
             else
             {

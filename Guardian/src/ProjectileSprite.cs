@@ -32,7 +32,7 @@ namespace Guardian
 
         public void Initialize(Player player, Vector2 position, Vector2 target, float forwardSpeed, PowerupType powerupType)
         {
-            Initialize(player, position, target, forwardSpeed, 14.0f, powerupType);
+            Initialize(player, position, target, forwardSpeed, Constants.SatelliteFireOffset, powerupType);
         }
 
         public void Initialize(Player player, Vector2 position, Vector2 target, float forwardSpeed, float offset, PowerupType powerupType)
@@ -57,7 +57,7 @@ namespace Guardian
 
             if (player == null)
             {
-                Velocity = direction * 175.0f;
+                Velocity = direction * Constants.LaserCanonProjectileSpeed;
             }
             else
             {

@@ -232,7 +232,7 @@ namespace Guardian
                 {
                     Crash();
                 }
-                else if (Globals.State.DeathSequenceOver && Globals.State.PlanetDieTime >= 2.0f)
+                else if (Globals.State.DeathSequenceOver && Globals.State.PlanetDieTime >= Constants.PlanetDeathTime)
                 {
                     Globals.Game.SetGameState(GameState.HighScoreEntry);
                     return;

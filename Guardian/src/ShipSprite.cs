@@ -82,7 +82,7 @@ namespace Guardian
             lastFireTime = 0.0f;
 
             // Set the ship's death time
-            DeathTime = 1.1f;
+            DeathTime = Constants.ShipDeathTime;
 
             // Stop any playing ship sound
             StopShipSound();
@@ -123,7 +123,7 @@ namespace Guardian
             // See where they want the ship to go
             Vector2 pt0 = Vector2.Zero;
 
-            for (int i = 0; (float)i < 3.0f; i++)
+            for (int i = 0; i < Constants.ShipWaypointCount; i++)
             {
                 Vector2 pt2 = Tools.GetRandomWaypointPosition(pt0, pt1, 175, 25);
                 waypoints.Add(pt2);
@@ -186,7 +186,7 @@ namespace Guardian
             {
                 case ShipState.Attack:
                     // Make sure the firing delay has passed and that the ship is on screen and the game hasn't ended
-                    if (Age >= 1.5f && Globals.State.GameOver == false)
+                    if (Age >= Constants.ShipInitialFireTime && Globals.State.GameOver == false)
                     {
                         // Add time to the last fire time
                         lastFireTime += Globals.ElapsedTime;

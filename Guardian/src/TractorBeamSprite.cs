@@ -74,12 +74,12 @@ namespace Guardian
             {
                 Vector2 diff = Position - Target.Position;
                 diff.Normalize();
-                float speed = 50f;
+                float speed = Constants.TractorBeamPullSpeed;
                 Target.Position += diff * speed * Globals.ElapsedTime;
                 PointAt(Target.Position, 0f);
 
                 float distanceToPlanet = (Target.Position - Globals.Planet.Position).Length();
-                if ((Target is PowerupSprite && distanceToPlanet <= 30f) ||
+                if ((Target is PowerupSprite && distanceToPlanet <= Constants.TractorBeamPickupRadius) ||
                     (distanceToPlanet <= 5f))
                 {
                     Target.Free = true;

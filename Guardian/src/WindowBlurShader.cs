@@ -171,14 +171,14 @@ namespace Guardian
             windowBlurEffect.Parameters["Border"].SetValue(1);
             windowBlurEffect.Begin();
             windowBlurEffect.CurrentTechnique.Passes[0].Begin();
-            Sprites.Draw((Texture2D)RenderTarget1.GetTexture(), textureRect, textureRect, Color.White);
+            Sprites.Draw(RenderTarget1.GetTexture(), textureRect, textureRect, Color.White);
             windowBlurEffect.CurrentTechnique.Passes[0].End();
             windowBlurEffect.End();
             Sprites.End();
 
             GraphicsDevice.SetRenderTarget(0, null);
             // windowTexture is the final texture after the horizontal and vertical passes
-            windowTexture = (Texture2D)RenderTarget2.GetTexture();
+            windowTexture = RenderTarget2.GetTexture();
         }
 
         public void Draw(float windowAlpha)
