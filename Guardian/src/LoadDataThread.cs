@@ -45,11 +45,11 @@ namespace Guardian
         {
             this.storageDevice = storageDevice;
             this.preferencesContainerName = preferencesContainerName;
-            ThreadComplete = 0;
+            ThreadComplete = ThreadStateComplete.Running;
         }
         public void Start()
         {
-            ThreadComplete = 0;
+            ThreadComplete = ThreadStateComplete.Running;
             loadGameThread = new Thread(this.LoadData);
             loadGameThread.Start();
         }
@@ -78,7 +78,7 @@ namespace Guardian
                 // save and load at the same time.
                 lock (Globals.Game)
                 {
-                    using (StorageContainer container = storageDevice.OpenContainer("Guardian Local Scores"))
+                    using (StorageContainer container = storageDevice.OpenContainer(DataConstants.LocalHighScoresContainerName))
                     {
                         try
                         {
@@ -111,10 +111,10 @@ namespace Guardian
                         try
                         {
                             LoadPreferences(container);
-                            LoadGame(container, "SavedGameSingle.xml", ref GameSingle);
-                            LoadGame(container, "SavedGameCooperative.xml", ref GameCooperative);
-                            LoadPlanetData(container, "PlanetDataSingle.dat", ref PlanetDataSingle);
-                            LoadPlanetData(container, "PlanetDataCooperative.dat", ref PlanetDataCooperative);
+                            LoadGame(container, DataConstants.SavedGameSingleFileName, ref GameSingle);
+                            LoadGame(container, DataConstants.SavedGameCooperativeFileName, ref GameCooperative);
+                            LoadPlanetData(container, DataConstants.PlanetDataSingleFileName, ref PlanetDataSingle);
+                            LoadPlanetData(container, DataConstants.PlanetDataCooperativeFileName, ref PlanetDataCooperative);
                         }
                         catch (Exception e)
                         {
@@ -126,11 +126,11 @@ namespace Guardian
                     // IO function to try to open the container
                     if (sampleScores)
                     {
-                        ThreadComplete = 2;
+                        ThreadComplete = ThreadStateComplete.Error;
                     }
                     else
                     {
-                        ThreadComplete = 1;
+                        ThreadComplete = ThreadStateComplete.Complete;
                     }
                 }
             }
@@ -138,7 +138,7 @@ namespace Guardian
             // RAM based game mode
             catch
             {
-                ThreadComplete = 2;
+                ThreadComplete = ThreadStateComplete.Error;
             }
         }
         private void AddSampleHighScores(List<HighScore> highScores, float multiplier, GameMode gameMode)
@@ -169,7 +169,7 @@ namespace Guardian
         }
         private void LoadHighScores(StorageContainer container)
         {
-            string filePath = Path.Combine(container.Path, "HighScores.xml");
+            string filePath = Path.Combine(container.Path, DataConstants.HighScoresFileName);
             if (!File.Exists(filePath))
             {
                 HighScoresEasy = new List<HighScore>();
@@ -209,7 +209,7 @@ namespace Guardian
         }
         public void LoadPreferences(StorageContainer container)
         {
-            string filePath = Path.Combine(container.Path, "Preferences.xml");
+            string filePath = Path.Combine(container.Path, DataConstants.PreferencesFileName);
             if (File.Exists(filePath))
             {
                 using (FileStream stream = File.Open(filePath, FileMode.Open, FileAccess.Read))

@@ -896,7 +896,7 @@ namespace Guardian
                             continue;
                         }
 
-                        if (Tools.LineCircleIntersect(sprite.Position, 18f * sprite.Scale, satellitePosition, testPoint) == true)
+                        if (Tools.LineCircleIntersect(sprite.Position, Constants.AsteroidCollisionRadius * sprite.Scale, satellitePosition, testPoint) == true)
                         {
                             if (Tools.LineCircleIntersect(Globals.Planet.Position, 110f, Globals.Satellite.Position, Target.Position) == false)
                             {
@@ -1147,7 +1147,7 @@ namespace Guardian
                         Target.Acceleration = new Vector2(pos.X, -pos.Y);
                     }
 
-                    Target.Acceleration *= 5500.0f;
+                    Target.Acceleration *= Constants.TargetAcceleration;
                 }
             }
         }

@@ -52,11 +52,11 @@ namespace Guardian
         {
             this.storageDevice = storageDevice;
             this.preferencesContainerName = preferencesContainerName;
-            ThreadComplete = 0;
+            ThreadComplete = ThreadStateComplete.Running;
         }
         public void Start()
         {
-            ThreadComplete = 0;
+            ThreadComplete = ThreadStateComplete.Running;
             saveGameThread = new Thread(this.SaveData);
             saveGameThread.Start();
         }
@@ -86,7 +86,7 @@ namespace Guardian
                 {
                     if (SaveHighScoreData)
                     {
-                        using (StorageContainer scoreContainer = storageDevice.OpenContainer("Guardian Local Scores"))
+                        using (StorageContainer scoreContainer = storageDevice.OpenContainer(DataConstants.LocalHighScoresContainerName))
                         {
                             try
                             {
@@ -95,7 +95,7 @@ namespace Guardian
                             catch (Exception e)
                             {
                                 ErrorMessage = (e.InnerException ?? e).Message;
-                                ThreadComplete = 2;
+                                ThreadComplete = ThreadStateComplete.Error;
                                 return;
                             }
                         }
@@ -125,18 +125,18 @@ namespace Guardian
                         catch (Exception e)
                         {
                             ErrorMessage = (e.InnerException ?? e).Message;
-                            ThreadComplete = 2;
+                            ThreadComplete = ThreadStateComplete.Error;
                             return;
                         }
                     }
-                    ThreadComplete = 1;
+                    ThreadComplete = ThreadStateComplete.Complete;
                 }
             }
             // Something unexpectedly bad happened -- fall back on
             // RAM based game mode
             catch (Exception)
             {
-                ThreadComplete = 2;
+                ThreadComplete = ThreadStateComplete.Error;
             }
         }
 
@@ -147,7 +147,7 @@ namespace Guardian
         /// <param name="container">Container with the high scores to save</param>
         public void SaveHighScores(StorageContainer container)
         {
-            string filename = Path.Combine(container.Path, "HighScores.xml");
+            string filename = Path.Combine(container.Path, DataConstants.HighScoresFileName);
 
             // Open the file, creating it if necessary
             using (FileStream stream = File.Open(filename, FileMode.Create))
@@ -177,7 +177,7 @@ namespace Guardian
         /// <param name="container">Container with the preferences to save</param>
         private void SavePreferences(StorageContainer container)
         {
-            string filename = Path.Combine(container.Path, "Preferences.xml");
+            string filename = Path.Combine(container.Path, DataConstants.PreferencesFileName);
 
             // Open the file, creating it if necessary
             using (FileStream stream = File.Open(filename, FileMode.Create))
@@ -201,11 +201,11 @@ namespace Guardian
             string filename;
             if (Game.GameMode == GameMode.SinglePlayer)
             {
-                filename = Path.Combine(container.Path, "SavedGameSingle.xml");
+                filename = Path.Combine(container.Path, DataConstants.SavedGameSingleFileName);
             }
             else
             {
-                filename = Path.Combine(container.Path, "SavedGameCooperative.xml");
+                filename = Path.Combine(container.Path, DataConstants.SavedGameCooperativeFileName);
             }
 
             using (FileStream stream = File.Open(filename, FileMode.Create))
@@ -223,11 +223,11 @@ namespace Guardian
             string filename;
             if (gameMode == GameMode.SinglePlayer)
             {
-                filename = Path.Combine(container.Path, "SavedGameSingle.xml");
+                filename = Path.Combine(container.Path, DataConstants.SavedGameSingleFileName);
             }
             else
             {
-                filename = Path.Combine(container.Path, "SavedGameCooperative.xml");
+                filename = Path.Combine(container.Path, DataConstants.SavedGameCooperativeFileName);
             }
             if (File.Exists(filename))
             {
@@ -235,11 +235,11 @@ namespace Guardian
             }
             if (gameMode == GameMode.SinglePlayer)
             {
-                filename = Path.Combine(container.Path, "PlanetDataSingle.dat");
+                filename = Path.Combine(container.Path, DataConstants.PlanetDataSingleFileName);
             }
             else
             {
-                filename = Path.Combine(container.Path, "PlanetDataCooperative.dat");
+                filename = Path.Combine(container.Path, DataConstants.PlanetDataCooperativeFileName);
             }
             if (File.Exists(filename))
             {
@@ -251,11 +251,11 @@ namespace Guardian
             string filename;
             if (this.GameMode == GameMode.SinglePlayer)
             {
-                filename = Path.Combine(container.Path, "PlanetDataSingle.dat");
+                filename = Path.Combine(container.Path, DataConstants.PlanetDataSingleFileName);
             }
             else
             {
-                filename = Path.Combine(container.Path, "PlanetDataCooperative.dat");
+                filename = Path.Combine(container.Path, DataConstants.PlanetDataCooperativeFileName);
             }
 
             using (FileStream stream = File.Open(filename, FileMode.Create))

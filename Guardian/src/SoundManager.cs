@@ -541,13 +541,13 @@ namespace Guardian
 
 					if (this.pauseEffects == true)
 					{
-						AudioCategory drivingDotsCategory = this.audioEngine.GetCategory("Default");
-						drivingDotsCategory.Pause();
+						AudioCategory effectsCategory = this.audioEngine.GetCategory("Default");
+						effectsCategory.Pause();
 					}
 					else
 					{
-						AudioCategory drivingDotsCategory = this.audioEngine.GetCategory("Default");
-						drivingDotsCategory.Stop(0);
+						AudioCategory effectsCategory = this.audioEngine.GetCategory("Default");
+						effectsCategory.Stop(0);
 					}
 
 					// The volume goes back to full after the category is paused or stopped, so new

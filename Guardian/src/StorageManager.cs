@@ -94,9 +94,9 @@ namespace Guardian
 		{
 			if (playerName == "")
 			{
-				return "Guardian Preferences";
+				return DataConstants.PreferencesContainerName;
 			}
-			return "Guardian Preferences - " + playerName;
+			return DataConstants.PreferencesContainerName + " - " + playerName;
 		}
 		/// <summary>
 		/// Gets all non-free MissileSpriteSaveData from the passed in list of sprites.

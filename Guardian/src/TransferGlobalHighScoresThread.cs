@@ -12,10 +12,6 @@ using System.IO;
 using System.Threading;
 using Microsoft.Xna.Framework.Storage;
 
-#region Using Statements
-
-#endregion
-
 namespace Guardian
 {
     class TransferGlobalHighScoresThread
@@ -52,12 +48,12 @@ namespace Guardian
         public TransferGlobalHighScoresThread(StorageDevice storageDevice)
         {
             this.storageDevice = storageDevice;
-            ThreadComplete = 0;
+            ThreadComplete = ThreadStateComplete.Running;
         }
 
         public void StartLoad()
         {
-            ThreadComplete = 0;
+            ThreadComplete = ThreadStateComplete.Running;
             ErrorMessage = "";
             Loading = true;
 
@@ -67,7 +63,7 @@ namespace Guardian
 
         public void StartSave()
         {
-            ThreadComplete = 0;
+            ThreadComplete = ThreadStateComplete.Running;
             ErrorMessage = "";
             Loading = false;
 
@@ -106,9 +102,9 @@ namespace Guardian
                     }
 
                     if (ioError)
-                        ThreadComplete = 2;
+                        ThreadComplete = ThreadStateComplete.Error;
                     else
-                        ThreadComplete = 1;    // indicate that thread is done
+                        ThreadComplete = ThreadStateComplete.Complete;    // indicate that thread is done
                 }
 
             }
@@ -117,7 +113,7 @@ namespace Guardian
                 // Reached when setting affinity, taking the lock or opening the container throws;
                 // the message is kept as the save path keeps it.
                 ErrorMessage = (ex.InnerException ?? ex).Message;
-                ThreadComplete = 2;    // indicate error occured
+                ThreadComplete = ThreadStateComplete.Error;    // indicate error occured
             }
         }
 
@@ -147,9 +143,9 @@ namespace Guardian
                     }
 
                     if (ioError)
-                        ThreadComplete = 2;
+                        ThreadComplete = ThreadStateComplete.Error;
                     else
-                        ThreadComplete = 1;    // indicate that thread is done
+                        ThreadComplete = ThreadStateComplete.Complete;    // indicate that thread is done
                 }
             }
             catch (Exception ex)
@@ -157,7 +153,7 @@ namespace Guardian
                 // Failures outside the file routine, such as opening the container, get the same
                 // message rule as those inside it.
                 ErrorMessage = (ex.InnerException ?? ex).Message;
-                ThreadComplete = 2;    // indicate error occured
+                ThreadComplete = ThreadStateComplete.Error;    // indicate error occured
             }
         }
 
